@@ -894,8 +894,9 @@ public class BusController : MonoBehaviour
                         Vector3 viewPortPos = Camera.main.WorldToViewportPoint(transform.position);
 
                     // Without braces this condition covers only the if/else below, so no kid-head
-                    // popup appears on first launch. A full bus adds the kid as not seated.
-                    if (GameSettings.Instance.tutorialState != TutorialStates.FirstLaunch)
+                    // popup appears during the tutorial's kid step. A full bus adds the kid as not
+                    // seated.
+                    if (GameSettings.Instance.tutorialState != TutorialStates.KidCollect)
                     if (!IngameMenuController.Instance.KidsHead[0].activeSelf)
                     {
                         IngameMenuController.Instance.KidsHead[0].SetActive(true);
@@ -1206,7 +1207,7 @@ public class BusController : MonoBehaviour
                 case puType.Coin:
                     {
                         SoundManager.Instance.PlaySoundGroup("PickupCoin",-1);
-                        ScoreController.Instance.AddCoin();
+                        ScoreController.Instance.AddCoin(true);
                         pickupCount++;
                     }
                     break;
@@ -1445,7 +1446,7 @@ public class BusController : MonoBehaviour
                 pickupCount = 0;
                 pT = 0;
             }
-            else if (pT >= 4 && pickupCount < pC)
+            else if (pT >= 10 && pickupCount < pC)
             {
                 pickupCount = 0;
                 pT = 0;

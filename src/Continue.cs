@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Advertisements;
 
 public class Continue : CMenu
 {
@@ -75,7 +74,7 @@ public class Continue : CMenu
 	
 	public void RestartGame()
 	{
-		UserAnalytics.GamesPlayedCounter(restart: true); 
+		UserAnalytics.GamesPlayedCounter(start: true); 
 		Loading.LoadScene(SceneManager.GetActiveScene().name, true); 
 	}
 
@@ -85,7 +84,7 @@ public class Continue : CMenu
 	/// </summary>
 	public void ResumeGame()
 	{
-		UserAnalytics.GamesPlayedCounter(continued: true); 
+		UserAnalytics.GamesPlayedCounter(false, true); 
 		GameSettings.Instance.StartStage = MapGenerator.Instance.CurrentStage > 1 ? MapGenerator.Instance.CurrentStage - 1 : 0; 
 		GameSettings.Instance.StartPoint = ScoreController.Instance.totalScore; 
 		GameSettings.Instance.StartCoin = ScoreController.Instance.coins; 

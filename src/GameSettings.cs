@@ -127,8 +127,9 @@ public class GameSettings : MonoBehaviour
     {
         get
         {
-            // Every tutorial state after PressOpen counts as the menu part of the tutorial.
-            return tutorialState > TutorialStates.PressOpen;
+            // Every tutorial state after IngameEnd (FreeGift, BusUnlock) counts as the menu part of
+            // the tutorial.
+            return tutorialState > TutorialStates.IngameEnd;
         }
     }
 

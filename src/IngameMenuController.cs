@@ -166,7 +166,7 @@ public class IngameMenuController : MonoBehaviour
         ScoreController.Instance.pluscoins = ScoreController.Instance.totalScore / GameSettings.Instance.CoinDivider;
         SetSumCoinText(ScoreController.Instance.coins+"+"+ScoreController.Instance.pluscoins);
 
-        Gameservices.Instance.SubmitScoreToLeaderboard(GameSettings.Instance.Scenes[0].LeaderboradID);
+        Gameservices.Instance.SubmitScoreToLeaderboard(GameSettings.Instance.Scenes[GameSettings.Instance.SelectedScene].LeaderboradID);
 
         
         {

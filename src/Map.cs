@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

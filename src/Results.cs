@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Analytics=UnityEngine.Analytics.Analytics;
 
 public class Results : CMenu
 {

@@ -267,7 +267,7 @@ public class ScoreController : MonoBehaviour
 
         }
 
-        if (GameSettings.Instance.tutorialState >= GameSettings.TutorialStates.seats && GameSettings.Instance.ingameTutorial)
+        if (GameSettings.Instance.tutorialState >= TutorialStates.KidCollect && GameSettings.Instance.ingameTutorial)
         {
             // In the tutorial the warning stays up until more kids are on board than damagePoints
             // - 1.
