@@ -45,6 +45,9 @@ public class GameHost
         MenuContent.Register();
         LevelContent.Register();
         EngineHost.LoadSceneNow(0);
+        // The device hands the game the focus once it runs.
+        EngineHost.RunFrame();
+        EngineHost.SendApplicationFocus(true);
     }
 
     /// <summary>Runs one typed command; false once the session is over.</summary>
@@ -91,6 +94,8 @@ public class GameHost
         }
         if (EngineHost.QuitRequested)
         {
+            // Application.Quit closes the game as quitting does.
+            Quit();
             Output("the game quit");
             return false;
         }

@@ -42,6 +42,9 @@ public class Cloudsave
         {
             return;
         }
+        // Saving fills the buffer, so the upload holds the current progress even when nothing
+        // was saved yet in this start.
+        GameSettings.Instance.Save();
         Prime31.PlayGameServices.saveGame(JsonSerializer.Serialize(data));
         LastSaveToCloud = DateTime.Now.Ticks;
         updated = true;

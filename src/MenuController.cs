@@ -23,9 +23,12 @@ public class MenuController : MonoBehaviour {
 			m_instance = this;
 			foreach (CMenu menu in GetComponentsInChildren<CMenu>(true)) {
                 // Toggling each child menu on then off runs its Awake once while leaving every
-                // menu hidden.
+                // menu hidden; the script is switched off meanwhile, so that its OnEnable and
+                // OnDisable wait for the menu's real activation.
+                menu.enabled = false;
                 menu.gameObject.SetActive(true);
                 menu.gameObject.SetActive(false);
+                menu.enabled = true;
 			}
 			Show(m_StartMenu);
 		}
