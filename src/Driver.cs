@@ -54,14 +54,17 @@ public class Driver : MonoBehaviour
 
     void Update()
     {
-        if (shown != null && shown.autoHide)
+        if (shown == null)
         {
-            hideTimer -= Time.unscaledDeltaTime;
-            if (hideTimer <= 0)
-            {
-                Hide();
-                ShowNext();
-            }
+            return;
+        }
+        // A message without autoHide gives way as soon as another one waits, also one that was
+        // queued while an earlier message was up.
+        bool done = shown.autoHide ? (hideTimer -= Time.unscaledDeltaTime) <= 0 : queue.Count > 0;
+        if (done)
+        {
+            Hide();
+            ShowNext();
         }
     }
 

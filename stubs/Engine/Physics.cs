@@ -124,6 +124,11 @@ namespace UnityEngine
             {
                 velocity += Physics.gravity * dt;
             }
+            // Linear drag damps the velocity every step, as the engine's does.
+            if (drag > 0f)
+            {
+                velocity *= 1f / (1f + drag * dt);
+            }
             Transform t = transform;
             t.position = t.position + velocity * dt;
             float speed = angularVelocity.magnitude;
