@@ -293,6 +293,9 @@ public static class LevelContent
         GameObject bump = Part(tile.transform, "SpeedBump", new Vector3(0, 0, 5));
         Box(bump, new Vector3(0, 0.25f, 0), new Vector3(2, 0.5f, 3), true);
         bump.AddComponent<RedneckJumper>();
+        // MapGenerator's pickups have no stop-time slot, so the crossing holds that pickup itself,
+        // in the lane its item slots don't use; once taken it stays gone from that tile.
+        Pickup("StopTime", puType.StopTime, 1, 6, 0f, 0, 0).transform.SetParent(Part(tile.transform, "StopTimeSpot", new Vector3(-Lane, 0, 8)).transform, false);
         return tile;
     }
 
@@ -435,27 +438,6 @@ public static class LevelContent
     /// </summary>
     private static Pickups[] BuildPickups()
     {
-        AnimationCurve Flat(float value)
-        {
-            return AnimationCurve.Linear(0, value, 1, value);
-        }
-        Pickups Pickup(string name, puType type, int minStage, int effectTime, float priority, int firstSpawnPercent, int growPerStage)
-        {
-            GameObject go = new GameObject(name);
-            go.tag = "Pickup";
-            Box(go, new Vector3(0, 1, 0), new Vector3(1.6f, 1.6f, 1.6f), true);
-            GameObject sparkle = Build.Obj("Sparkle", go.transform);
-            return Build.Add<Pickups>(go,
-                ("pickUpType", type),
-                ("minStage", minStage),
-                ("effectTime", effectTime),
-                ("priorityCurve", Flat(priority)),
-                ("firstSpawnPercent", firstSpawnPercent),
-                ("starPercentGrown", growPerStage),
-                ("particleEffect", sparkle.AddComponent<ParticleSystem>()),
-                ("wait", 0.1f),
-                ("guiIcon", new Sprite { name = name + "_icon" }));
-        }
         Pickups coin = Pickup("Coin", puType.Coin, 1, 0, 1f, 100, 0);
         Pickups magnet = Pickup("Magnet", puType.Magnet, 1, 9, 1f, 95, 3);
         Pickups doubling = Pickup("Doubler", puType.Doubling, 1, 9, 1f, 95, 3);
@@ -465,5 +447,23 @@ public static class LevelContent
         Pickups shield = Pickup("Shield", puType.Shield, 1, 9, 1f, 95, 3);
         Pickups puzzle = Pickup("PuzzlePiece", puType.Puzzle, 1, 0, 0.1f, 95, 5);
         return new[] { coin, magnet, doubling, word, shield, puzzle };
+    }
+
+    private static Pickups Pickup(string name, puType type, int minStage, int effectTime, float priority, int firstSpawnPercent, int growPerStage)
+    {
+        GameObject go = new GameObject(name);
+        go.tag = "Pickup";
+        Box(go, new Vector3(0, 1, 0), new Vector3(1.6f, 1.6f, 1.6f), true);
+        GameObject sparkle = Build.Obj("Sparkle", go.transform);
+        return Build.Add<Pickups>(go,
+            ("pickUpType", type),
+            ("minStage", minStage),
+            ("effectTime", effectTime),
+            ("priorityCurve", AnimationCurve.Linear(0, priority, 1, priority)),
+            ("firstSpawnPercent", firstSpawnPercent),
+            ("starPercentGrown", growPerStage),
+            ("particleEffect", sparkle.AddComponent<ParticleSystem>()),
+            ("wait", 0.1f),
+            ("guiIcon", new Sprite { name = name + "_icon" }));
     }
 }
