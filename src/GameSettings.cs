@@ -1077,8 +1077,9 @@ public class GameSettings : MonoBehaviour
     {
         if (isFreeCoinAvailable)
         {
-            // The first two gifts always give 30.
-            if (OpenedGiftsNum < 2)
+            // The first two gifts always give 30; Giftmenu counts the gift being claimed before it
+            // calls this, so they are numbers 1 and 2.
+            if (OpenedGiftsNum <= 2)
             {
                 mFreeCoin = 30;
             }

@@ -234,11 +234,8 @@ namespace UnityEngine
             {
                 return ev.CopyFor(cloner);
             }
-            if (t.Assembly == engineAssembly)
-            {
-                // Engine values (vectors, colours, curves) are shared or copied as they are.
-                return value;
-            }
+            // Arrays come before the engine's own values: an array of engine objects counts as the
+            // engine's type, but its elements inside the copy must point at their copies.
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
@@ -247,6 +244,11 @@ namespace UnityEngine
                     copy.SetValue(CopyValue(array.GetValue(i), cloner, depth), i);
                 }
                 return copy;
+            }
+            if (t.Assembly == engineAssembly)
+            {
+                // Engine values (vectors, colours, curves) are shared or copied as they are.
+                return value;
             }
             if (value is IList list && t.IsGenericType)
             {

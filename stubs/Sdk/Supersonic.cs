@@ -60,6 +60,30 @@ namespace Supersonic
         public static event Action onInterstitialOpenEvent;
         public static event Action onInterstitialCloseEvent;
 
+        /// <summary>
+        /// A new start of the game begins with no listeners; those of an earlier start's ad manager
+        /// are gone with it, as they are when the app process ends.
+        /// </summary>
+        internal static void Clear()
+        {
+            onRewardedVideoInitSuccessEvent = null;
+            onRewardedVideoInitFailEvent = null;
+            onRewardedVideoAdOpenedEvent = null;
+            onRewardedVideoAdRewardedEvent = null;
+            onRewardedVideoAdClosedEvent = null;
+            onVideoAvailabilityChangedEvent = null;
+            onVideoStartEvent = null;
+            onVideoEndEvent = null;
+            onInterstitialInitSuccessEvent = null;
+            onInterstitialReadyEvent = null;
+            onInterstitialLoadFailedEvent = null;
+            onInterstitialShowSuccessEvent = null;
+            onInterstitialShowFailedEvent = null;
+            onInterstitialClickEvent = null;
+            onInterstitialOpenEvent = null;
+            onInterstitialCloseEvent = null;
+        }
+
         // Events can only be raised from their own class, so Agent goes through these.
         internal static void RewardedVideoInitSuccess() { onRewardedVideoInitSuccessEvent?.Invoke(); }
         internal static void VideoAvailabilityChanged(bool available) { onVideoAvailabilityChangedEvent?.Invoke(available); }
@@ -98,6 +122,7 @@ namespace Supersonic
         /// <summary>Each start of the game begins a fresh agent.</summary>
         public static void start()
         {
+            SupersonicEvents.Clear();
             videoInitialized = false;
             interstitialInitialized = false;
             interstitialLoaded = false;
