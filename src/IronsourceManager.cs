@@ -189,10 +189,11 @@ public class IronsourceManager : MonoBehaviour
     public void ShowRewardedVideo(Action<bool> result = null)
     {
         rewarded = false;
-        GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
-        GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
         if (rewardedVideoAd)
         {
+            // Muted only for a video that is shown; its close event restores the volumes.
+            GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
+            GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
             showRewardVideoResult = result;
             Supersonic.Agent.showRewardedVideo();
         }
@@ -207,10 +208,11 @@ public class IronsourceManager : MonoBehaviour
     public void ShowRewardedVideo(string palcement, Action<bool> result = null)
     {
         rewarded = false;
-        GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
-        GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
         if (rewardedVideoAd)
         {
+            // Muted only for a video that is shown; its close event restores the volumes.
+            GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
+            GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
             showRewardVideoResult = result;
             Supersonic.Agent.showRewardedVideo(palcement);
         }
