@@ -18,25 +18,6 @@ public static class Road
         get { return Bus.transform.position; }
     }
 
-    /// <summary>
-    /// From the main menu into a run: Play, the Loading scene until it waits for the tap, then
-    /// beforeLevel (what the level scene should find, e.g. the stage a continue would set), the
-    /// tap, and frames until the bus drives.
-    /// </summary>
-    public static void Run(this Play play, Action beforeLevel = null)
-    {
-        play.Click("Canvas/MenuMain/Play");
-        play.WaitForTap();
-        beforeLevel?.Invoke();
-        play.Click("Canvas/TapToContinue");
-        play.Until(() => Bus != null && Bus.IsBusAlive, 600, "the level");
-    }
-
-    public static void WaitForTap(this Play play)
-    {
-        play.Until(() => play.Shown("Canvas/TapToContinue") && GameHost.Find("Canvas/TapToContinue").GetComponent<Button>().interactable, 600, "the tap to continue");
-    }
-
     /// <summary>Frames until the start's countdown and slow motion are over.</summary>
     public static void PastCountdown(this Play play)
     {

@@ -192,7 +192,7 @@ public class MenuJobTests
     {
         // Five fame short of level 3, and one puzzle piece short of FOREST: the seed-1 run brings both.
         Play play = Play.Menu(prefs: new (string, object)[] { ("Fame", 295), ("roulades", 5), ("scene_Forest", 2) });
-        play.StartRun();
+        play.Run();
         play.Until(() => Play.Settings.Level == 3 && Play.Settings.Scenes[1].Unlocked, 1500, "level 3 and FOREST");
         play.Click("Canvas/HUD/Pause");
         play.Click("Canvas/Pause/MainMenu");
@@ -280,7 +280,7 @@ public class MenuJobTests
     public void J12_GameServices_AchievementAndScoreOfARunAreListed()
     {
         Play play = Play.Menu(prefs: new (string, object)[] { ("roulades", 5) });
-        play.StartRun();
+        play.Run();
         play.Until(() => ScoreController.Instance.totalScore >= 5, 600, "some points");
         // What a hit on an empty bus does.
         BusController.Instance.Kill();
@@ -380,7 +380,7 @@ public class MenuJobTests
         play.Click("Canvas/Gift/Back");
 
         // A game restarted from the results counts as played.
-        play.StartRun();
+        play.Run();
         BusController.Instance.Kill();
         play.Until(() => play.Shown("Canvas/Continue"), 120, "the continue menu");
         play.Click("Canvas/Continue/NoThanks");

@@ -143,7 +143,7 @@ public class MenuRulesTests
         for (int visit = 1; visit <= 2; visit++)
         {
             Assert.False(play.Logged("[ads] interstitial shown"));
-            play.StartRun();
+            play.Run();
             play.Click("Canvas/HUD/Pause");
             play.Click("Canvas/Pause/MainMenu");
             play.Until(() => play.Shown("Canvas/MenuMain"), 600, "the main menu");

@@ -101,11 +101,6 @@ public sealed class Play
         Assert.True(condition(), what + " did not happen in " + maxFrames + " frames");
     }
 
-    public string Screen
-    {
-        get { return GameHost.Screen(); }
-    }
-
     /// <summary>Whether the object at the path is shown.</summary>
     public bool Shown(string path)
     {
@@ -130,21 +125,30 @@ public sealed class Play
         get { return GameSettings.Instance; }
     }
 
-    /// <summary>From the main menu into a level run, past Loading, until the bus drives.</summary>
-    public void StartRun()
+    /// <summary>
+    /// From the main menu into a run: Play, the Loading scene (when it waits for the tap, first
+    /// beforeLevel, which sets what the level scene should find, e.g. the stage a continue would
+    /// hand over), and frames until the bus drives.
+    /// </summary>
+    public void Run(Action beforeLevel = null)
     {
         Click("Canvas/MenuMain/Play");
-        EnterLevel();
-    }
-
-    /// <summary>Through the Loading scene (tapping on when it waits) into the level.</summary>
-    public void EnterLevel()
-    {
-        Until(() => BusController.Instance != null || Shown("Canvas/TapToContinue") && GameHost.Find("Canvas/TapToContinue").GetComponent<Button>().interactable, 600, "the level or the tap to continue");
+        Until(() => BusController.Instance != null || TapReady, 600, "the level or the tap to continue");
         if (BusController.Instance == null)
         {
+            beforeLevel?.Invoke();
             Click("Canvas/TapToContinue");
         }
         Until(() => BusController.Instance != null && BusController.Instance.IsBusAlive, 600, "the level");
+    }
+
+    public void WaitForTap()
+    {
+        Until(() => TapReady, 600, "the tap to continue");
+    }
+
+    private bool TapReady
+    {
+        get { return Shown("Canvas/TapToContinue") && GameHost.Find("Canvas/TapToContinue").GetComponent<Button>().interactable; }
     }
 }
