@@ -209,7 +209,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2,
     }
 
@@ -218,27 +217,11 @@ namespace UnityEngine
         internal int fullHash;
         internal int shortHash;
         internal float normalized;
-        internal float stateLength;
-
-        public int fullPathHash
-        {
-            get { return fullHash; }
-        }
-
-        public int shortNameHash
-        {
-            get { return shortHash; }
-        }
 
         // Time in the state over its length; goes past 1 as the state keeps running.
         public float normalizedTime
         {
             get { return normalized; }
-        }
-
-        public float length
-        {
-            get { return stateLength; }
         }
 
         // The state's own name or its full path ("Base Layer.name").
@@ -288,20 +271,10 @@ namespace UnityEngine
             }
         }
 
-        // Triggers stay set until ResetTrigger (no transitions consume them).
+        // Triggers stay set (no transitions consume them).
         public void SetTrigger(string name)
         {
             triggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            triggers.Remove(name);
-        }
-
-        internal bool IsTriggerSet(string name)
-        {
-            return triggers.Contains(name);
         }
 
         public void SetBool(string name, bool value)
@@ -317,11 +290,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
             ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return ints.TryGetValue(name, out int v) ? v : 0;
         }
 
         public void SetFloat(string name, float value)
@@ -342,11 +310,6 @@ namespace UnityEngine
         public void Play(string stateName)
         {
             Play(StringToHash(stateName), -1, float.NegativeInfinity);
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            Play(StringToHash(stateName), layer, normalizedTime);
         }
 
         public void Play(int stateNameHash)
@@ -375,7 +338,6 @@ namespace UnityEngine
             {
                 info.fullHash = current.fullHash;
                 info.shortHash = current.shortHash;
-                info.stateLength = current.length;
                 info.normalized = current.length > 0f ? stateTime / current.length : 1f;
             }
             return info;

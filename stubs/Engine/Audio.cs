@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         Logarithmic = 0,
         Linear = 1,
-        Custom = 2,
     }
 
     // Made by the host with EngineHost.Clip(name, length).
@@ -34,7 +33,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public AudioMixerGroup outputAudioMixerGroup;
         public float spatialBlend;
@@ -74,11 +72,6 @@ namespace UnityEngine
         {
             playing = false;
             playTime = 0f;
-        }
-
-        public void Pause()
-        {
-            playing = false;
         }
 
         internal override void Tick()
@@ -123,7 +116,6 @@ namespace UnityEngine
             volume = s.volume;
             pitch = s.pitch;
             loop = s.loop;
-            mute = s.mute;
             playOnAwake = s.playOnAwake;
             outputAudioMixerGroup = s.outputAudioMixerGroup;
             spatialBlend = s.spatialBlend;
@@ -168,11 +160,8 @@ namespace UnityEngine.Audio
     {
         public AudioMixerGroup(AudioMixer mixer, string name)
         {
-            audioMixer = mixer;
             this.name = name;
         }
-
-        public AudioMixer audioMixer { get; }
     }
 
     public sealed class AudioMixerSnapshot : Object

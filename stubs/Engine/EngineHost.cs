@@ -102,7 +102,7 @@ namespace StandIn
             }
         }
 
-        // Resources.Load(path) and Load<T>(path) return it.
+        // Resources.Load(path) returns it.
         public static void RegisterResource(string path, Object asset)
         {
             Resources.registry[path] = asset;
@@ -124,11 +124,6 @@ namespace StandIn
         // ---- Frames ----
 
         public static float FrameLength { get; set; } = 1f / 60f;
-
-        public static int FrameCount
-        {
-            get { return Time.frameCount; }
-        }
 
         public static void RunFrame()
         {
@@ -288,12 +283,6 @@ namespace StandIn
         public static void AddStateEvent(Animator animator, string stateName, float time, string functionName)
         {
             animator.AddStateEvent(stateName, new AnimationEvent { time = time, functionName = functionName });
-        }
-
-        // Whether SetTrigger has set it (and no ResetTrigger cleared it).
-        public static bool GetTrigger(Animator animator, string name)
-        {
-            return animator.IsTriggerSet(name);
         }
 
         public static AudioClip Clip(string name, float length)

@@ -25,10 +25,6 @@ namespace UnityEngine
 
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -163,24 +159,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        // Self first, then the children depth first; only objects active in the hierarchy.
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
+        // Self first, then the children depth first; inactive objects only when includeInactive.
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (GameObject go in Runtime.Subtree(this))
@@ -221,17 +200,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        // Calls the named method on every MonoBehaviour of this object (any access, one optional argument).
-        public void SendMessage(string methodName)
-        {
-            Runtime.SendMessage(this, methodName, null, false);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            Runtime.SendMessage(this, methodName, value, true);
         }
     }
 
@@ -275,19 +243,9 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return owner.GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentInChildren<T>(includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -298,16 +256,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            owner.SendMessage(methodName, value);
         }
 
         // Whether the component counts as enabled for OnEnable/OnDisable (Behaviour has a flag).

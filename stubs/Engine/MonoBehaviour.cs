@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -20,18 +19,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Coroutines.Start(this, routine, null);
-        }
-
-        // Started by name, so that StopCoroutine(string) can stop it.
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = Runtime.FindMethod(GetType(), methodName);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType) || m.GetParameters().Length != 0)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            return Coroutines.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
 
         // Stops only the run of this very enumerator object; a freshly made one stops nothing.
@@ -66,11 +53,6 @@ namespace UnityEngine
                     Coroutines.Stop(c);
                 }
             }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Coroutines.StopAll(this);
         }
 
         internal override void OnWake()
@@ -119,17 +101,6 @@ namespace UnityEngine
         }
     }
 
-    // Waits in unscaled time.
-    public sealed class WaitForSecondsRealtime
-    {
-        internal readonly float seconds;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            seconds = time;
-        }
-    }
-
     // Resumes after the next fixed step's physics.
     public sealed class WaitForFixedUpdate : YieldInstruction
     {
@@ -145,7 +116,6 @@ namespace UnityEngine
         // What the coroutine waits for before it is resumed.
         internal int resumeFrame;
         internal double resumeTime = double.MinValue;
-        internal double resumeRealtime = double.MinValue;
         internal bool waitFixed;
         internal Coroutine waitingOn;
         internal AsyncOperation waitingOp;
@@ -236,14 +206,10 @@ namespace UnityEngine
                 object yielded = c.routine.Current;
                 c.resumeFrame = Time.frameCount + 1;
                 c.resumeTime = double.MinValue;
-                c.resumeRealtime = double.MinValue;
                 switch (yielded)
                 {
                     case WaitForSeconds w:
                         c.resumeTime = Time.timeD + w.seconds;
-                        return;
-                    case WaitForSecondsRealtime w:
-                        c.resumeRealtime = Time.unscaledTimeD + w.seconds;
                         return;
                     case WaitForFixedUpdate _:
                         c.waitFixed = true;
@@ -318,7 +284,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (Time.frameCount < c.resumeFrame || Time.timeD < c.resumeTime - Epsilon || Time.unscaledTimeD < c.resumeRealtime - Epsilon)
+                if (Time.frameCount < c.resumeFrame || Time.timeD < c.resumeTime - Epsilon)
                 {
                     continue;
                 }

@@ -25,12 +25,6 @@ namespace UnityEngine
             "Defaultless", "colliders",
         };
 
-        public int value
-        {
-            get { return mask; }
-            set { mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.mask;
@@ -63,11 +57,6 @@ namespace UnityEngine
         // Force and Acceleration act over the next fixed step.
         private Vector3 pendingAcceleration;
         private Vector3 pendingAngularAcceleration;
-
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
-        }
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
@@ -225,26 +214,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-
-        internal override void LocalBox(out Vector3 boxCenter, out Vector3 boxSize)
-        {
-            boxCenter = center;
-            boxSize = Vector3.one * (2f * radius);
-        }
-
-        internal override void CopyFrom(Component source, Cloner cloner)
-        {
-            base.CopyFrom(source, cloner);
-            SphereCollider s = (SphereCollider)source;
-            center = s.center;
-            radius = s.radius;
-        }
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center;
@@ -278,21 +247,13 @@ namespace UnityEngine
         internal Collision(Collider other)
         {
             collider = other;
-            rigidbody = other.attachedRigidbody;
         }
 
         public Collider collider { get; }
 
-        public Rigidbody rigidbody { get; }
-
         public GameObject gameObject
         {
             get { return collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider.transform; }
         }
     }
 
@@ -327,11 +288,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return OverlapSphere(position, radius, -1);
         }
 
         private static List<Collider> ActiveColliders()

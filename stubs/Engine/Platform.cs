@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         // Kept in double so that long runs and WaitForSeconds comparisons stay exact enough.
         internal static double timeD;
-        internal static double unscaledTimeD;
         internal static double fixedTimeD;
         internal static float delta;
         internal static float unscaledDelta;
@@ -31,19 +30,9 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : delta; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)unscaledTimeD; }
-        }
-
         public static float unscaledDeltaTime
         {
             get { return unscaledDelta; }
-        }
-
-        public static float fixedTime
-        {
-            get { return (float)fixedTimeD; }
         }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -57,16 +46,10 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)unscaledTimeD; }
-        }
-
         internal static void BeginFrame(float length)
         {
             frameCount++;
             unscaledDelta = length;
-            unscaledTimeD += length;
             delta = length * scale;
             timeD += delta;
         }
@@ -74,7 +57,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             timeD = 0;
-            unscaledTimeD = 0;
             fixedTimeD = 0;
             delta = 0f;
             unscaledDelta = 0f;
@@ -128,19 +110,9 @@ namespace UnityEngine
             get { return mousePos; }
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key) || down.Contains(key);
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return down.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return up.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
@@ -227,13 +199,9 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
     }
 
     public enum NetworkReachability

@@ -11,8 +11,6 @@ namespace UnityEngine.Rendering
     {
         Off = 0,
         On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3,
     }
 }
 
@@ -21,23 +19,17 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
         SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
     }
 
     public sealed class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int cullingMask = -1;
         public RenderTexture targetTexture;
-        public float depth;
 
         // The first enabled camera tagged "MainCamera" on an active object.
         public static Camera main
@@ -89,14 +81,11 @@ namespace UnityEngine
             base.CopyFrom(source, cloner);
             Camera c = (Camera)source;
             fieldOfView = c.fieldOfView;
-            nearClipPlane = c.nearClipPlane;
-            farClipPlane = c.farClipPlane;
             rect = c.rect;
             clearFlags = c.clearFlags;
             backgroundColor = c.backgroundColor;
             cullingMask = c.cullingMask;
             targetTexture = c.targetTexture;
-            depth = c.depth;
         }
     }
 
@@ -107,7 +96,6 @@ namespace UnityEngine
         // Whether this renderer has its own copies yet (the engine makes them on first access of material(s)).
         private bool ownCopies;
 
-        public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
 
@@ -163,7 +151,6 @@ namespace UnityEngine
             Renderer r = (Renderer)source;
             shared = (Material[])r.shared.Clone();
             ownCopies = false;
-            enabled = r.enabled;
             shadowCastingMode = r.shadowCastingMode;
             receiveShadows = r.receiveShadows;
         }
@@ -206,11 +193,6 @@ namespace UnityEngine
             globalFloats[nameID] = value;
         }
 
-        public static void SetGlobalFloat(string name, float value)
-        {
-            SetGlobalFloat(PropertyToID(name), value);
-        }
-
         public static float GetGlobalFloat(int nameID)
         {
             return globalFloats.TryGetValue(nameID, out float v) ? v : 0f;
@@ -224,21 +206,6 @@ namespace UnityEngine
         public static void SetGlobalVector(int nameID, Vector4 value)
         {
             globalVectors[nameID] = value;
-        }
-
-        public static void SetGlobalVector(string name, Vector4 value)
-        {
-            SetGlobalVector(PropertyToID(name), value);
-        }
-
-        public static Vector4 GetGlobalVector(int nameID)
-        {
-            return globalVectors.TryGetValue(nameID, out Vector4 v) ? v : new Vector4(0f, 0f, 0f, 0f);
-        }
-
-        public static Vector4 GetGlobalVector(string name)
-        {
-            return GetGlobalVector(PropertyToID(name));
         }
 
         public static void EnableKeyword(string keyword)
@@ -269,7 +236,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, Vector4> vectors = new Dictionary<int, Vector4>();
         private readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
-        private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         private readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 
         public Shader shader;
@@ -292,10 +258,6 @@ namespace UnityEngine
             {
                 colors[p.Key] = p.Value;
             }
-            foreach (KeyValuePair<int, float> p in source.floats)
-            {
-                floats[p.Key] = p.Value;
-            }
             foreach (KeyValuePair<int, Texture> p in source.textures)
             {
                 textures[p.Key] = p.Value;
@@ -312,11 +274,6 @@ namespace UnityEngine
             vectors[nameID] = value;
         }
 
-        public void SetVector(string name, Vector4 value)
-        {
-            SetVector(Shader.PropertyToID(name), value);
-        }
-
         public Vector4 GetVector(int nameID)
         {
             return vectors.TryGetValue(nameID, out Vector4 v) ? v : new Vector4(0f, 0f, 0f, 0f);
@@ -330,41 +287,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value)
         {
             colors[nameID] = value;
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            SetColor(Shader.PropertyToID(name), value);
-        }
-
-        public Color GetColor(int nameID)
-        {
-            return colors.TryGetValue(nameID, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
-        }
-
-        public Color GetColor(string name)
-        {
-            return GetColor(Shader.PropertyToID(name));
-        }
-
-        public void SetFloat(int nameID, float value)
-        {
-            floats[nameID] = value;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(Shader.PropertyToID(name), value);
-        }
-
-        public float GetFloat(int nameID)
-        {
-            return floats.TryGetValue(nameID, out float f) ? f : 0f;
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(Shader.PropertyToID(name));
         }
 
         public void SetTexture(int nameID, Texture value)
@@ -408,20 +330,16 @@ namespace UnityEngine
 
     public sealed class RenderTexture : Texture
     {
-        public int depth;
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
     }
 
     // The host makes sprites with new Sprite { name = ... }.
     public sealed class Sprite : Object
     {
-        public Texture2D texture;
     }
 
     public sealed class TextAsset : Object

@@ -206,32 +206,6 @@ namespace UnityEngine
             return frame.StartsWith("at UnityEngine.") || frame.StartsWith("at StandIn.") || frame.StartsWith("at System.");
         }
 
-        // GameObject.SendMessage: every MonoBehaviour of an active object that has the method.
-        internal static void SendMessage(GameObject go, string methodName, object value, bool hasValue)
-        {
-            if (!go.IsAlive || !go.activeInHierarchy)
-            {
-                return;
-            }
-            bool received = false;
-            foreach (Component c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour mb && mb.IsAlive)
-                {
-                    MethodInfo m = FindMethod(mb.GetType(), methodName);
-                    if (m != null)
-                    {
-                        received = true;
-                        Call(mb, m, hasValue ? value : null);
-                    }
-                }
-            }
-            if (!received)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver! (" + go.name + ")");
-            }
-        }
-
         // Sends a message to the MonoBehaviours of one object that have woken (physics, post-render).
         internal static void SendToObject(GameObject go, Message message, object argument, bool enabledOnly)
         {

@@ -56,11 +56,6 @@ namespace UnityEngine.SceneManagement
             Request(Find(sceneName, -1), null);
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            Request(Find(null, sceneBuildIndex), null);
-        }
-
         // Progress reaches 0.9 at the end of the frame; the scene is activated at the end of a
         // later frame once allowSceneActivation is true, and then isDone is true.
         public static AsyncOperation LoadSceneAsync(string sceneName)
@@ -196,11 +191,6 @@ namespace UnityEngine
             Object asset;
             return registry.TryGetValue(path, out asset) && asset ? asset : null;
         }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
-        }
     }
 
     // Values live in memory; Save (and quitting) writes them to PlayerPrefs.json in the save folder,
@@ -225,21 +215,6 @@ namespace UnityEngine
             return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            values[key] = value;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             values[key] = value ?? "";
@@ -253,16 +228,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue)
         {
             return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
         }
 
         public static void DeleteAll()

@@ -72,16 +72,6 @@ namespace UnityEngine
             get { return rotation * Vector3.forward; }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
         public Transform parent
         {
             get { return parentRef; }
@@ -235,7 +225,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-        public Vector2 anchoredPosition;
 
         internal RectTransform()
         {
@@ -247,7 +236,6 @@ namespace UnityEngine
             if (source is RectTransform rt)
             {
                 sizeDelta = rt.sizeDelta;
-                anchoredPosition = rt.anchoredPosition;
             }
         }
     }

@@ -29,11 +29,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            runtime.Remove(call);
-        }
-
         // Removes the listeners the game added; the saved ones stay, as in the engine.
         public void RemoveAllListeners()
         {
@@ -83,7 +78,6 @@ namespace UnityEngine
     // blocksRaycasts false or interactable false stops EngineHost.Click on everything below it.
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
 
@@ -91,7 +85,6 @@ namespace UnityEngine
         {
             base.CopyFrom(source, cloner);
             CanvasGroup g = (CanvasGroup)source;
-            alpha = g.alpha;
             interactable = g.interactable;
             blocksRaycasts = g.blocksRaycasts;
         }
@@ -228,7 +221,6 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour
     {
         public float verticalNormalizedPosition;
-        public float horizontalNormalizedPosition;
 
         internal override bool NeedsRectTransform
         {
@@ -240,7 +232,6 @@ namespace UnityEngine.UI
             base.CopyFrom(source, cloner);
             ScrollRect s = (ScrollRect)source;
             verticalNormalizedPosition = s.verticalNormalizedPosition;
-            horizontalNormalizedPosition = s.horizontalNormalizedPosition;
         }
     }
 }
