@@ -50,7 +50,7 @@ namespace UnityEngine
             return result;
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, bool setPose, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, bool setPose, Vector3 position, Quaternion rotation)
         {
             if (!original)
             {
@@ -76,18 +76,8 @@ namespace UnityEngine
                 Transform st = source.transform;
                 if (setPose)
                 {
-                    t.Attach(parent);
                     t.position = position;
                     t.rotation = rotation;
-                }
-                else if (!(parent is null))
-                {
-                    t.Attach(parent);
-                    if (worldPositionStays)
-                    {
-                        t.position = st.position;
-                        t.rotation = st.rotation;
-                    }
                 }
                 else
                 {

@@ -68,7 +68,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            Runtime.QueueDestroy(obj, 0f);
+            Runtime.QueueDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -97,17 +97,17 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
+            return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
+            return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, true, position, rotation);
+            return (T)Cloner.Instantiate(original, true, position, rotation);
         }
     }
 }

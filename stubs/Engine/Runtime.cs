@@ -61,7 +61,7 @@ namespace UnityEngine
 
         internal static readonly List<MonoBehaviour> PendingStart = new List<MonoBehaviour>();
 
-        private static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
+        private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly Dictionary<Type, MessageTable> tables = new Dictionary<Type, MessageTable>();
         private static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
@@ -321,13 +321,13 @@ namespace UnityEngine
 
         // ---- Destruction ----
 
-        internal static void QueueDestroy(Object obj, float delay)
+        internal static void QueueDestroy(Object obj)
         {
             if (obj is null)
             {
                 return;
             }
-            destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.timeD + delay));
+            destroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -417,19 +417,15 @@ namespace UnityEngine
             }
         }
 
-        // Destroys what is due (a destroy queued by an OnDestroy is handled in the same pass).
+        // Destroys what was queued this frame (a destroy queued by an OnDestroy is handled in the
+        // same pass).
         private static void ProcessDestroyQueue()
         {
             for (int i = 0; i < destroyQueue.Count; i++)
             {
-                KeyValuePair<Object, double> entry = destroyQueue[i];
-                if (entry.Value <= Time.timeD + 1e-6)
-                {
-                    destroyQueue.RemoveAt(i);
-                    i--;
-                    DestroyNow(entry.Key);
-                }
+                DestroyNow(destroyQueue[i]);
             }
+            destroyQueue.Clear();
         }
 
         // Destroys every scene object that is not under DontDestroyOnLoad (before a scene loads).
