@@ -28,6 +28,9 @@ public static class CoreContent
             GameSettings settings = go.AddComponent<GameSettings>();
             Build.Fill(settings, Build.Data("GameSettings.json"));
             settings.Mixer = Mixer;
+            // Kept across scenes with the settings, so a pause or quit in a run schedules the
+            // reminders too.
+            go.AddComponent<LocalNotification>();
             return go;
         }));
 

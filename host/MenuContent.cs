@@ -113,7 +113,6 @@ public static class MenuContent
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         Build.Obj("UserAnalytics").AddComponent<UserAnalytics>();
-        Build.Obj("LocalNotification").AddComponent<LocalNotification>();
 
         GameObject canvas = Build.UI("Canvas", null);
         canvas.AddComponent<Canvas>();

@@ -142,6 +142,7 @@ public class BusUnlocker : CMenu
 		}
 
 		GameSettings.Instance.UnlockBus(bus.VehicleName);
+		UserAnalytics.UnlockEvent(eUnlockType.lunchbox, Array.IndexOf(GameSettings.Instance.Buses, bus));
 		
 		vhc = Instantiate(Resources.Load(bus.MenuPrefabPath)) as GameObject;
 		vhc.transform.localScale = Vector3.one; 

@@ -14,6 +14,13 @@ public class Car : MonoBehaviour
     private float speed = 10f;
 
     private bool driving;
+    // Where the body (first child) starts; RedneckJumper lifts it and ResetCar puts it back.
+    private Vector3 bodyStart;
+
+    void Awake()
+    {
+        bodyStart = transform.GetChild(0).localPosition;
+    }
 
     void OnEnable()
     {
@@ -37,6 +44,7 @@ public class Car : MonoBehaviour
         driving = false;
         transform.SetParent(Container.transform, false);
         transform.localPosition = Vector3.zero;
+        transform.GetChild(0).localPosition = bodyStart;
         gameObject.SetActive(false);
     }
 }

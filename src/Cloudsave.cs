@@ -13,9 +13,20 @@ public class Cloudsave
     private static readonly Cloudsave instance = new Cloudsave();
     public static Cloudsave Instance { get { return instance; } }
 
-    /// <summary>Ticks of the last successful transfer each way; 0 when there was none.</summary>
-    public static long LastSaveToCloud;
-    public static long LastLoadFromCloud;
+    /// <summary>
+    /// Ticks of the last successful transfer each way; 0 when there was none. Kept in the saved
+    /// prefs, so Options shows them after a restart too.
+    /// </summary>
+    public static long LastSaveToCloud
+    {
+        get { return long.Parse(PlayerPrefs.GetString("LastSaveToCloud", "0")); }
+        set { PlayerPrefs.SetString("LastSaveToCloud", value.ToString()); }
+    }
+    public static long LastLoadFromCloud
+    {
+        get { return long.Parse(PlayerPrefs.GetString("LastLoadFromCloud", "0")); }
+        set { PlayerPrefs.SetString("LastLoadFromCloud", value.ToString()); }
+    }
     /// <summary>Set after a transfer so Options refreshes its labels once.</summary>
     public static bool updated;
 

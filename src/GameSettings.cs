@@ -789,6 +789,7 @@ public class GameSettings : MonoBehaviour
         if (targetScene.actualPuzzlePiece == targetScene.maxPuzzlePieces)
         {
             UnlockScene(index);
+            UserAnalytics.UnlockEvent(eUnlockType.puzzle, index, bus: false);
         }
     }
 

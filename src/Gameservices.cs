@@ -12,10 +12,15 @@ public class Gameservices
 
     /// <summary>
     /// Signs in; a success is remembered under "GSMlogin" (Options clears it on logout). The
-    /// callback may be null.
+    /// callback may be null: such a silent sign-in does nothing after a logout, while one asked
+    /// for with a callback always tries.
     /// </summary>
     public void Login(Action<bool> callback)
     {
+        if (callback == null && PlayerPrefs.GetInt("GSMlogin", 1) == 0)
+        {
+            return;
+        }
         Prime31.PlayGameServices.authenticate((bool success) =>
         {
             if (success)

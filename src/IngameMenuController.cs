@@ -170,9 +170,9 @@ public class IngameMenuController : MonoBehaviour
 
         
         {
-            // The interstitial shows only when GameCount is exactly 2, and the counter restarts at
-            // 0 after it.
-            if (IronsourceManager.Instance.GameCount == 2)
+            // The interstitial shows once GameCount reaches 2, and the counter restarts at 0 after
+            // it.
+            if (IronsourceManager.Instance.GameCount >= 2)
             {
                 IronsourceManager.Instance.ShowInterstitial("Every");
                 IronsourceManager.Instance.GameCount = 0;
@@ -212,9 +212,10 @@ public class IngameMenuController : MonoBehaviour
     }
     public CMenu WordGameRewardPopup()
     {
-        // WordIndex is read as one past the finished word, so it must be between 1 and
-        // dailyWords.Length.
-        string collectedWord = GameSettings.Instance.dailyWords[GameSettings.Instance.WordIndex - 1];
+        // WordIndex is read as one past the finished word; it has wrapped to 0 after the last
+        // word, so 0 means the last word.
+        var words = GameSettings.Instance.dailyWords;
+        string collectedWord = words[(GameSettings.Instance.WordIndex - 1 + words.Length) % words.Length];
         // e.g. CoinPerChar 10 and a 3-letter word give 30 coins.
         int coin = GameSettings.Instance.CoinPerChar * collectedWord.Length;
 

@@ -285,17 +285,17 @@ public class IronsourceManager : MonoBehaviour
         Logger.Log("InterstitialAdOpenedEvent");
     }
     /// <summary>
-    /// Does nothing when interstitials are turned off; otherwise it mutes before any show.
+    /// Does nothing when interstitials are turned off; otherwise it mutes only for an interstitial
+    /// that is shown, and its close event restores the volumes.
     /// </summary>
     public void ShowInterstitial()
     {
         if (interstitialAd)
         {
-            GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
-            GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
-
             if (Supersonic.Agent.isInterstitialReady())
             {
+                GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
+                GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
                 Debug.Log("Interstitial ready");
                 Supersonic.Agent.showInterstitial();
             }
@@ -308,11 +308,10 @@ public class IronsourceManager : MonoBehaviour
     {
         if (interstitialAd)
         {
-            GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
-            GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
-
             if (Supersonic.Agent.isInterstitialReady())
             {
+                GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
+                GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
                 Debug.Log("Interstitial ready");
                 Supersonic.Agent.showInterstitial(placement);
             }

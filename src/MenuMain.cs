@@ -287,9 +287,9 @@ public class MenuMain : CMenu
             moveTime = 0f;
             rtMain.SetActive(true);
 
-            // Every second menu visit shows an interstitial, but only after at least one game has
-            // been played, and then the count is reset.
-            if (IronsourceManager.Instance.MenuCount == 2 && IronsourceManager.Instance.GameCount != 0)
+            // From the second menu visit on an interstitial shows, but only after at least one game
+            // has been played, and then the count is reset.
+            if (IronsourceManager.Instance.MenuCount >= 2 && IronsourceManager.Instance.GameCount != 0)
             {
                 IronsourceManager.Instance.ShowInterstitial("Every");
                 IronsourceManager.Instance.MenuCount = 0;
@@ -439,7 +439,10 @@ public class MenuMain : CMenu
         }
 
         if (GameSettings.Instance.unlockedBusNum > 1)
+        {
             GameSettings.Instance.SelectedBus = list[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedBusNum)];
+            GameSettings.Instance.PlayWRandomBus = true;
+        }
 
         List<int> list2 = new List<int>();
         for (int i = 0; i < GameSettings.Instance.Scenes.Length; i++)
@@ -449,7 +452,10 @@ public class MenuMain : CMenu
         }
 
         if (GameSettings.Instance.unlockedSceneNum > 1)
+        {
             GameSettings.Instance.SelectedScene = list2[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedSceneNum)];
+            GameSettings.Instance.PlayWRandomMap = true;
+        }
         // The preview is rebuilt only when the fade-out ends.
         StartCoroutine(RandomLerpDown());
     }
@@ -568,6 +574,10 @@ public class MenuMain : CMenu
         GameSettings.Instance.startLevel = GameSettings.Instance.Level;
         GameSettings settings = GameSettings.Instance;
         settings.StartStage = 0;
+        settings.UsedContinue = false;
+        settings.StartPoint = 0;
+        settings.StartCoin = 0;
+        UserAnalytics.GamesPlayedCounter(start: true);
         GameSceneInfo info = GameSettings.Instance.Scenes[settings.SelectedScene];
         GameSettings.Instance.Roulades++;
         Loading.LoadScene(info.Scene, true);
@@ -625,10 +635,10 @@ public class MenuMain : CMenu
                         GameSettings.Instance.unlockedCar.Add(GameSettings.Instance.Buses[i]);
                     }
                 }
-                else if (GameSettings.Instance.Buses[i].LockType == BusLockType.StageOrlevel)
+                else if (GameSettings.Instance.Buses[i].LockType == BusLockType.StageOrlevel || GameSettings.Instance.Buses[i].LockType == BusLockType.Stage)
                 {
-                    // These buses unlock on an exact stage or level match, unlike the Level type,
-                    // which unlocks at or above the threshold.
+                    // These buses (stage-locked ones too) unlock on an exact stage or level match,
+                    // unlike the Level type, which unlocks at or above the threshold.
                     if (MapGenerator.Instance.CurrentStage == GameSettings.Instance.Buses[i].StageUnlockNumber || GameSettings.Instance.Level == GameSettings.Instance.Buses[i].LevelUnlockNumber)
                     {
                         if (!GameSettings.Instance.Buses[i].Unlocked)

@@ -142,6 +142,7 @@ public class MenuMapSelection : CMenu
                 if (succes)
                 {
                     GameSettings.Instance.UnlockScene(index);
+                    UserAnalytics.UnlockEvent(eUnlockType.buy, index, bus: false);
                     // Rebinding turns the button from BUY into SELECT at once.
                     UpdateListeners(index);
                     mapsInstance.UpdateMaterials(index);

@@ -166,6 +166,7 @@ public class MenuVehicleSelection : CMenu
             if (succes)
             {
                 GameSettings.Instance.UnlockBus(index);
+                UserAnalytics.UnlockEvent(eUnlockType.buy, index);
                 OnSelectionChanged(index);
                 garageInstance.UpdateMaterials(index);
             }

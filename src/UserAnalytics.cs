@@ -171,14 +171,14 @@ public class UserAnalytics : MonoBehaviour {
 
         int minutestoday = 0;
         //elozo session napja es mainak egyezese vizsgalat
-        if (DateTime.Today.Equals(new DateTime(SessionStarted))) { //ugyanazon a napon van
+        if (DateTime.Today.Equals(new DateTime(SessionStarted).Date)) { //ugyanazon a napon van
             SessionsOneDay++;
         }
         else {
-            // The daily totals are reported and reset only when the stored start plus one day
-            // equals today. For any other gap, SessionsOneDay and TotalSessionTimeOneDay keep
+            // The daily totals are reported and reset only when the stored start's date plus one
+            // day equals today. For any other gap, SessionsOneDay and TotalSessionTimeOneDay keep
             // their values.
-            if (DateTime.Today.Equals((new DateTime(SessionStarted)).AddDays(1))) { //tegnap volt elozo session
+            if (DateTime.Today.Equals((new DateTime(SessionStarted)).Date.AddDays(1))) { //tegnap volt elozo session
                 TrackEvent(eEvent.SessionOnOneDay, "SessionsPlayedOnOneDay", SessionsOneDay.ToString());
                 SessionsOneDay = 1;
                 //mai nap total playtimenak mentese es atalakitasa percre
@@ -262,11 +262,11 @@ public class UserAnalytics : MonoBehaviour {
 
         int minutestoday = 0;
         //elozo session napja es mainak egyezese vizsgalat
-        if (DateTime.Today.Equals(new DateTime(SessionStarted))) { //ugyanazon a napon van
+        if (DateTime.Today.Equals(new DateTime(SessionStarted).Date)) { //ugyanazon a napon van
             SessionsOneDay++;
         }
         else {
-            if (DateTime.Today.Equals((new DateTime(SessionStarted)).AddDays(1))) { //tegnap volt elozo session
+            if (DateTime.Today.Equals((new DateTime(SessionStarted)).Date.AddDays(1))) { //tegnap volt elozo session
                 TrackEvent(eEvent.SessionOnOneDay, "SessionsPlayedOnOneDay", SessionsOneDay.ToString());
                 SessionsOneDay = 1;
                 //mai nap total playtimenak mentese es atalakitasa percre

@@ -38,8 +38,8 @@ public class MenuJobTests
         Assert.Equal("4", play.Text("Canvas/MenuMain/Level"));
         Assert.Equal("50/400", play.Text("Canvas/MenuMain/Fame"));
         Assert.Equal(0.125f, GameHost.Find("Canvas/MenuMain/FameBar").GetComponent<Image>().fillAmount);
-        // The first gift counts down from a minute.
-        Assert.StartsWith("00:00:5", play.Text("Canvas/MenuMain/Gift/Text"));
+        // The first gift needs no wait.
+        Assert.Equal("Claim your reward", play.Text("Canvas/MenuMain/Gift/Text"));
         Assert.True(play.Shown("RTMain/Selected Map and Vehicle/City_Preview(Clone)/spot/SchoolBus_Menu(Clone)"));
         // One bus and one map: nothing to pick at random; a release build: no debug buttons.
         Assert.False(play.Shown("Canvas/MenuMain/Random"));
@@ -379,7 +379,7 @@ public class MenuJobTests
         Assert.Contains(FacebookAndroid.Events, e => e.Name == "VideoAdDoubleCoin");
         play.Click("Canvas/Gift/Back");
 
-        // A game restarted from the results counts as played.
+        // A game from PLAY and one restarted from the results count as played.
         play.Run();
         BusController.Instance.Kill();
         play.Until(() => play.Shown("Canvas/Continue"), 120, "the continue menu");
@@ -390,7 +390,7 @@ public class MenuJobTests
 
         // Slots 6, 7 and 18: sessions, games played, videos for coins.
         string[] saved = Menus.AnalyticsSlots();
-        Assert.Equal(("1", "1", "1"), (saved[6], saved[7], saved[18]));
+        Assert.Equal(("1", "2", "1"), (saved[6], saved[7], saved[18]));
     }
 }
 

@@ -300,7 +300,7 @@ public class MenuRulesTests
     public void Reminders_OnPauseFollowTheGiftTheWordAndThePuzzles(int notification, string letters, int forestPieces, string codes, string title, string text)
     {
         // Word 1 is BUS, word 5 TEACHER; a '*' is a letter still missing.
-        Play play = Play.Menu(prefs: new (string, object)[] { ("notification", notification), ("wordIndex", letters.Length == 7 ? 5 : 1), ("collectedLetters", letters), ("scene_Forest", forestPieces) });
+        Play play = Play.Menu(prefs: new (string, object)[] { ("notification", notification), ("Giftnum", 1), ("wordIndex", letters.Length == 7 ? 5 : 1), ("collectedLetters", letters), ("scene_Forest", forestPieces) });
         play.Do("pause on");
         Assert.Equal(codes, string.Join(" ", EtceteraAndroid.Pending.Keys.OrderBy(k => k)));
         if (title != null)
@@ -310,8 +310,8 @@ public class MenuRulesTests
         }
         if (notification == 1)
         {
-            // The gift's minute, less what has passed.
-            Assert.InRange(EtceteraAndroid.Pending[1].secondsFromNow, 50, 60);
+            // The second gift's ten minutes, less what has passed.
+            Assert.InRange(EtceteraAndroid.Pending[1].secondsFromNow, 590, 600);
         }
     }
 

@@ -186,9 +186,11 @@ namespace StandIn
         }
 
         // Taps a Button (invokes onClick) or a Toggle (flips isOn) when CanClick allows; an exception
-        // from a listener is logged, as the engine's event system does.
+        // from a listener is logged, as the engine's event system does. Input reaches the game only
+        // after the pending Starts, as in a frame.
         public static bool Click(Selectable control)
         {
+            Runtime.RunPendingStarts();
             if (!CanClick(control))
             {
                 return false;

@@ -449,12 +449,9 @@ namespace UnityEngine
 
         // ---- The frame ----
 
-        internal static void RunFrame(float length)
+        // Start of new scripts, before any of their updates or input (a Start may enable more).
+        internal static void RunPendingStarts()
         {
-            Time.BeginFrame(length);
-            Input.BeginFrame();
-
-            // Start of new scripts, before any of their updates (a Start may enable more).
             for (int i = 0; i < PendingStart.Count; i++)
             {
                 MonoBehaviour mb = PendingStart[i];
@@ -465,6 +462,13 @@ namespace UnityEngine
                 }
             }
             PendingStart.RemoveAll(mb => mb.started || !mb.IsAlive || !mb.enabledState);
+        }
+
+        internal static void RunFrame(float length)
+        {
+            Time.BeginFrame(length);
+            Input.BeginFrame();
+            RunPendingStarts();
 
             // Fixed steps as scaled time has accumulated.
             while (Time.fixedTimeD + Time.fixedDeltaTime <= Time.timeD + 1e-6)
