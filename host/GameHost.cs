@@ -120,6 +120,7 @@ public class GameHost
     /// <summary>Presses the button at the path, or says why it can't be pressed.</summary>
     public bool Click(string path)
     {
+        EngineHost.RunPendingStarts();
         GameObject go = Find(path);
         Selectable control = go != null ? go.GetComponent<Selectable>() : null;
         string refusal = go == null ? "nothing at " + path

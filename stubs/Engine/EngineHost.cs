@@ -185,12 +185,17 @@ namespace StandIn
             return true;
         }
 
-        // Taps a Button (invokes onClick) or a Toggle (flips isOn) when CanClick allows; an exception
-        // from a listener is logged, as the engine's event system does. Input reaches the game only
-        // after the pending Starts, as in a frame.
-        public static bool Click(Selectable control)
+        // Input reaches the game only after the Starts of scripts new since the last frame (e.g. of
+        // a scene just loaded), as in a frame: the host runs them before it looks at a control.
+        public static void RunPendingStarts()
         {
             Runtime.RunPendingStarts();
+        }
+
+        // Taps a Button (invokes onClick) or a Toggle (flips isOn) when CanClick allows; an exception
+        // from a listener is logged, as the engine's event system does.
+        public static bool Click(Selectable control)
+        {
             if (!CanClick(control))
             {
                 return false;
