@@ -438,34 +438,41 @@ public class LevelJobTests
         play.Click("Canvas/TapToContinue");
         play.Until(() => play.Shown("Canvas/MenuMain"), 60, "the main menu");
         Assert.Equal("Open your free gift!", play.Text("Canvas/MenuMain/TutorialGift/Hint"));
+        // The first gift needs no wait: its coins pay for the tutorial's lunchbox.
+        play.Click("Canvas/MenuMain/TutorialGift/Gift");
+        play.Click("Canvas/Gift/Open");
+        play.Until(() => play.Shown("Canvas/Gift/Reward"), 120, "the gift's coins");
+        Assert.Equal("300", play.Text("Canvas/Gift/Reward/Coins"));
+        play.Click("Canvas/Gift/Reward/Collect");
+        play.Until(() => play.Shown("Canvas/MenuMain/TutorialLunchbox"), 120, "the lunchbox step");
+        play.Click("Canvas/MenuMain/TutorialLunchbox/Lunchbox");
+        play.Click("Canvas/Lunchbox/Boxes/Box1");
+        Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
     }
 
     [Fact]
     public void J29_DailyWord_LettersKeptAcrossRunsAndTheCompletedWordRewarded()
     {
-        // The word "bus", its B collected in an earlier run.
-        Play play = Play.Menu(prefs: new (string, object)[] { ("wordIndex", 1), ("collectedLetters", "B**") });
+        // The last word, "recess", five of its letters collected in earlier runs.
+        Play play = Play.Menu(prefs: new (string, object)[] { ("wordIndex", 6), ("collectedLetters", "RECES*") });
         play.Run();
-        Assert.Equal(" <COLOR=#FFCC00>B</COLOR>  <COLOR=#808080>U</COLOR>  <COLOR=#808080>S</COLOR> ", play.Text("Canvas/HUD/Word/Background/Letters"));
-        for (int i = 0; i < 2; i++)
-        {
-            Road.Clear(6);
-            GameObject letter = Road.Put(puType.Word, 12);
-            play.Until(() => !letter.activeSelf, 90, "the letter taken");
-        }
-        Assert.Equal(" <COLOR=#FFCC00>B</COLOR>  <COLOR=#FFCC00>U</COLOR>  <COLOR=#FFCC00>S</COLOR> ", play.Text("Canvas/HUD/Word/Background/Letters"));
+        Assert.EndsWith("<COLOR=#FFCC00>S</COLOR>  <COLOR=#808080>S</COLOR> ", play.Text("Canvas/HUD/Word/Background/Letters"));
+        Road.Clear(6);
+        GameObject letter = Road.Put(puType.Word, 12);
+        play.Until(() => !letter.activeSelf, 90, "the letter taken");
+        Assert.DoesNotContain("#808080", play.Text("Canvas/HUD/Word/Background/Letters"));
         Assert.True(play.Shown("Canvas/HUD/WordComplete"));
-        // The next word waits for tomorrow.
+        // The words start over, and the next one waits for tomorrow.
         Assert.False(Play.Settings.WordGameAvailable);
-        Assert.Equal("DRIVER", Play.Settings.DailyWord);
+        Assert.Equal("SCHOOL", Play.Settings.DailyWord);
         Assert.Equal("******", PlayerPrefs.GetString("collectedLetters", ""));
 
         play.Crash();
         play.Click("Canvas/Continue/NoThanks");
-        Assert.Equal("bus", play.Text("Canvas/WordGamePopup/Word"));
-        Assert.Equal("30", play.Text("Canvas/WordGamePopup/Reward"));
+        Assert.Equal("recess", play.Text("Canvas/WordGamePopup/Word"));
+        Assert.Equal("60", play.Text("Canvas/WordGamePopup/Reward"));
         play.Click("Canvas/WordGamePopup/OK");
-        Assert.Equal("30+0", play.Text("Canvas/Results/Panel/Coins"));
+        Assert.Equal("60+0", play.Text("Canvas/Results/Panel/Coins"));
     }
 
     [Theory]

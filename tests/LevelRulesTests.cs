@@ -262,6 +262,33 @@ public class LevelRulesTests
     }
 
     [Fact]
+    public void Play_AfterAContinuedRunLeftThroughThePauseStartsAfresh()
+    {
+        Play play = Play.Menu();
+        play.Run();
+        Road.Clear(6);
+        Road.Put(puType.Coin, 12);
+        play.Frames(60);
+        play.Crash();
+        play.Click("Canvas/Continue/Continue");
+        play.WaitForTap();
+        play.Click("Canvas/TapToContinue");
+        play.Until(() => Road.Bus != null && Road.Bus.IsBusAlive, 60, "the continued run");
+        Assert.Equal("1", play.Text("Canvas/HUD/Coins/Count"));
+        play.Click("Canvas/HUD/Pause");
+        play.Click("Canvas/Pause/MainMenu");
+        play.WaitForTap();
+        play.Click("Canvas/TapToContinue");
+        play.Until(() => play.Shown("Canvas/MenuMain"), 60, "the main menu");
+
+        play.Run();
+        Assert.Equal("0", play.Text("Canvas/HUD/Coins/Count"));
+        Assert.Equal(0, ScoreController.Instance.totalScore);
+        play.Crash();
+        Assert.True(play.Shown("Canvas/Continue"));
+    }
+
+    [Fact]
     public void CollectChar_FillsOnlyTheFirstOpenSlotOfALetter()
     {
         // "school" with both O missing: each word pickup gives an O.
@@ -397,5 +424,49 @@ public class LevelRulesTests
         Assert.True(play.Shown("Canvas/Results"));
         CoreContent.Mixer.GetFloat("MusicVol", out float music);
         Assert.Equal(0f, music);
+    }
+
+    // An interstitial that is not ready leaves the sound on, and one shows once a counter has
+    // reached two, also when it went past two without one.
+    [Fact]
+    public void Ads_InterstitialsMuteOnlyWhenShownAndGoOnAfterTheirCountersPassTwo()
+    {
+        Play play = Play.Menu(prefs: new (string, object)[] { ("roulades", 5) });
+        int shown() => play.Printed.Count(line => line.StartsWith("[ads] interstitial shown"));
+        void ToMenu(string button)
+        {
+            play.Click(button);
+            play.Until(() => play.Shown("Canvas/MenuMain"), 600, "the main menu");
+        }
+        void ToMenuByPause()
+        {
+            play.Run();
+            play.Click("Canvas/HUD/Pause");
+            ToMenu("Canvas/Pause/MainMenu");
+        }
+        play.Run();
+        play.Crash();
+        play.Click("Canvas/Continue/NoThanks");
+        ToMenu("Canvas/Results/Panel/Collect");
+        // Game 2 offline: its interstitial isn't ready at the results.
+        play.Run();
+        play.Do("net off");
+        play.Crash();
+        Assert.True(play.Shown("Canvas/Results"));
+        Assert.Equal((0f, 0f), (Menus.Volume("MusicVol"), Menus.Volume("soundVol")));
+        play.Do("net on");
+        // That reset the game count, so the second menu visit had none; the third has one.
+        ToMenu("Canvas/Results/Panel/Collect");
+        ToMenuByPause();
+        Assert.Equal(1, shown());
+        // Two games left through the pause: the menu's at the second visit; the third game's
+        // results, the game count past two, show one too.
+        ToMenuByPause();
+        ToMenuByPause();
+        Assert.Equal(2, shown());
+        play.Run();
+        play.Crash();
+        play.Click("Canvas/Continue/NoThanks");
+        Assert.Equal(3, shown());
     }
 }

@@ -159,6 +159,7 @@ public class MenuJobTests
         Assert.Contains(bus, new[] { "TUKTUK", "MINIVAN" });
         Assert.True(play.Shown("Canvas/Lunchbox/Info/New"));
         Assert.Equal(1, PlayerPrefs.GetInt("bus_" + bus));
+        Assert.True(play.Logged("[analytics] UnlockedBus BusName=" + bus + ", UnlockedWith=lunchbox"));
         play.Click("Canvas/Lunchbox/Select");
         Assert.True(play.Shown("Canvas/MenuMain"));
         Assert.Equal(bus, Play.Settings.ActualBus.VehicleName);
@@ -236,12 +237,15 @@ public class MenuJobTests
         play.Click("Canvas/Options/Notification");
         Assert.Equal(0, PlayerPrefs.GetInt("notification"));
 
-        // The menu signed in at the start.
+        // The menu signed in at the start; a logout lasts through its later visits.
         Assert.Equal("Logout", play.Text("Canvas/Options/Login/Text"));
         play.Click("Canvas/Options/Login");
         Assert.Equal("Login", play.Text("Canvas/Options/Login/Text"));
-        Assert.False(PlayGameServices.isSignedIn());
         Assert.Equal(0, PlayerPrefs.GetInt("GSMlogin"));
+        play.Click("Canvas/Options/Back");
+        play.Click("Canvas/MenuMain/Options");
+        Assert.False(PlayGameServices.isSignedIn());
+        Assert.Equal("Login", play.Text("Canvas/Options/Login/Text"));
         play.Click("Canvas/Options/Login");
         Assert.Equal("Logout", play.Text("Canvas/Options/Login/Text"));
         Assert.Equal(1, PlayerPrefs.GetInt("GSMlogin"));
@@ -249,9 +253,13 @@ public class MenuJobTests
         play.Click("Canvas/Options/Back");
         play.Click("Canvas/MenuMain/CloudSave");
         play.Click("Canvas/WaitPopup/OK");
+        long saved = Cloudsave.LastSaveToCloud;
+        Assert.True(Math.Abs(DateTime.Now.Ticks - saved) < TimeSpan.TicksPerMinute);
+        // Kept in the save, so shown after a restart too.
+        play.Restart();
+        Assert.Contains(saved.ToString(), System.IO.File.ReadAllText(System.IO.Path.Combine(play.Folder, "PlayerPrefs.json")));
         play.Click("Canvas/MenuMain/Options");
-        Assert.Equal("LAST SAVE: " + new DateTime(Cloudsave.LastSaveToCloud).ToString("g"), play.Text("Canvas/Options/LastSave"));
-        Assert.True(Math.Abs(DateTime.Now.Ticks - Cloudsave.LastSaveToCloud) < TimeSpan.TicksPerMinute);
+        Assert.Equal("LAST SAVE: " + new DateTime(saved).ToString("g"), play.Text("Canvas/Options/LastSave"));
     }
 
     [Fact]
@@ -314,6 +322,13 @@ public class MenuJobTests
         Assert.Equal("Grab your free gift.", gift.title);
         // The third gift's half hour, less what has passed.
         Assert.InRange(gift.secondsFromNow, 1790, 1800);
+
+        // A pause in a run schedules them too.
+        play.Do("pause off");
+        int scheduled = play.Printed.Count(line => line.StartsWith("[notifications] #1"));
+        play.Run();
+        play.Do("pause on");
+        Assert.Equal(scheduled + 1, play.Printed.Count(line => line.StartsWith("[notifications] #1")));
     }
 
     [Fact]

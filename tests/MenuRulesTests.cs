@@ -30,6 +30,26 @@ public class MenuRulesTests
     }
 
     [Fact]
+    public void LevelUp_UnlocksAStageLockedBusOnItsStage()
+    {
+        // LIMO waits for stage 15, the map generator's (a stage ahead of the bus): there, in a run
+        // from the stage a continue would hand over, a kid brings level 2.
+        Play play = Play.Menu(prefs: new (string, object)[] { ("Fame", 100) });
+        play.Run(() => Play.Settings.StartStage = 14);
+        Road.Clear(6);
+        play.Board(1);
+        Assert.Equal(2, Play.Settings.Level);
+        Assert.Equal(15, MapGenerator.Instance.CurrentStage);
+        play.Click("Canvas/HUD/Pause");
+        play.Click("Canvas/Pause/MainMenu");
+        play.WaitForTap();
+        play.Click("Canvas/TapToContinue");
+        play.Until(() => play.Shown("Canvas/VehicleUnlocked"), 120, "the bus unlocked screen");
+        Assert.Equal("LIMO Unlocked", play.Text("Canvas/VehicleUnlocked/Name"));
+        Assert.Equal(1, PlayerPrefs.GetInt("bus_LIMO"));
+    }
+
+    [Fact]
     public void Selection_SavedBusWrapsAroundAndSavedMapIsClamped()
     {
         // Eight buses and three maps: a saved index past either end still names one of them.
@@ -44,7 +64,7 @@ public class MenuRulesTests
     [Fact]
     public void PuzzlePieces_TooManyAreIgnoredAndTheLastOneUnlocksTheMapAndItsBus()
     {
-        Play.Menu(prefs: new (string, object)[] { ("scene_China", 6) });
+        Play play = Play.Menu(prefs: new (string, object)[] { ("scene_China", 6) });
         GameSettings settings = Play.Settings;
         settings.AddScenePuzzlePiece(2, 3);
         settings.AddScenePuzzlePiece(2, -1);
@@ -53,6 +73,7 @@ public class MenuRulesTests
         settings.AddScenePuzzlePiece("CHINA", 2);
         Assert.True(settings.Scenes[2].Unlocked);
         Assert.Equal(8, PlayerPrefs.GetInt("scene_China"));
+        Assert.True(play.Logged("[analytics] UnlockedScene SceneName=CHINA, UnlockedWith=puzzle"));
 
         // A picked-up piece goes to FOREST until it is complete, which brings the panda bus.
         for (int i = 0; i < 3; i++)
@@ -321,13 +342,14 @@ public class MenuRulesTests
     public void Analytics_CountersAreKeptAcrossARestart()
     {
         Play play = Play.Menu(prefs: new (string, object)[] { ("Giftnum", 1), ("notifAsked", 1), ("fc_startTime", DateTime.Now.AddHours(-1).Ticks) });
-        // A video for a gift, then a restart: one session more, the videos kept.
+        // A video for a gift, then a restart: one session more, on the same day, the videos kept
+        // (slots 5, 6 and 18).
         play.Click("Canvas/MenuMain/Gift");
         string[] before = Menus.AnalyticsSlots();
-        Assert.Equal(("1", "1"), (before[6], before[18]));
+        Assert.Equal(("0", "1", "1"), (before[5], before[6], before[18]));
         play.Restart();
         string[] after = Menus.AnalyticsSlots();
-        Assert.Equal(("2", before[18]), (after[6], after[18]));
+        Assert.Equal(("1", "2", before[18]), (after[5], after[6], after[18]));
         // The device is reported once; a later session reports the time away.
         Assert.DoesNotContain(FacebookAndroid.Events, e => e.Name == "FirstTimeStarted");
         Assert.Contains(FacebookAndroid.Events, e => e.Name == "SinceLastPlayed");
