@@ -348,8 +348,11 @@ public class BusController : MonoBehaviour
     {
         stopSpeedUpMode();
         SpeedUpModeCR = StartCoroutine(SpeedUpMode(0.2f, 3f));
-        StopCoroutine(IngameMenuController.Instance.CountDown());
-        StartCoroutine(IngameMenuController.Instance.CountDown());
+        if (CountDownCR != null)
+        {
+            StopCoroutine(CountDownCR);
+        }
+        CountDownCR = StartCoroutine(IngameMenuController.Instance.CountDown());
     }
 
     public void stopSpeedUpMode()
@@ -362,6 +365,7 @@ public class BusController : MonoBehaviour
     }
 
     private Coroutine SpeedUpModeCR;
+    private Coroutine CountDownCR;
 
     /// <summary>
     /// Time is measured unscaled because the scaled clock runs at only startScale. For example,
@@ -1364,6 +1368,8 @@ public class BusController : MonoBehaviour
     {
         GameSettings.Instance.tutorialState = TutorialStates.Puzzle;
         Transform InfoDisplay = IngameMenuController.Instance.TutorialParts[6].transform;
+        countLaneChanges = 0;
+        Toogles.Clear();
         for (int i = 0; i < InfoDisplay.childCount; i++)
         {
             if (InfoDisplay.GetChild(i).CompareTag("CheckBox"))

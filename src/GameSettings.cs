@@ -810,7 +810,7 @@ public class GameSettings : MonoBehaviour
         List<GameSceneInfo> unsolvedPuzzles = new List<GameSceneInfo>();
 
         // Until scene 1 is unlocked every piece goes to scene 1. After that a random unfinished
-        // scene is picked; this throws if no scene is unfinished.
+        // scene is picked; with every scene finished the piece goes nowhere.
         if (scenes[1].Unlocked == true)
         {
             for (int i = 0; i < scenes.Length; i++)
@@ -820,8 +820,11 @@ public class GameSettings : MonoBehaviour
                     unsolvedPuzzles.Add(scenes[i]);
                 }
             }
-            randomScene = unsolvedPuzzles[UnityEngine.Random.Range(0, unsolvedPuzzles.Count)];
-            AddScenePuzzlePiece(randomScene.Name, 1);
+            if (unsolvedPuzzles.Count > 0)
+            {
+                randomScene = unsolvedPuzzles[UnityEngine.Random.Range(0, unsolvedPuzzles.Count)];
+                AddScenePuzzlePiece(randomScene.Name, 1);
+            }
         }
         else
         {

@@ -25,6 +25,9 @@ public class Garage : MonoBehaviour
 	/// </summary>
 	private Vector3 currentPosition, startPosition, targetPosition;
 	private float lerpTime;
+	// Eases the buses that are no longer selected back; advanced once a frame, restarted with
+	// each slide.
+	private float rotationLerpTime;
 	private bool doLerp;
 	private float startX;
 
@@ -193,6 +196,7 @@ public class Garage : MonoBehaviour
 		// The item whose world x is closest to zero is the centred one; the snap on release uses
 		// it.
 		float _distance = float.MaxValue;
+		rotationLerpTime = Mathf.Min (rotationLerpTime + Time.deltaTime, 1.0f);
 		for (int i = 0; i < vehicles.Length; i++) {
 			Transform _item = vehicles [i].transform;
 			float baseX = _item.position.x;
@@ -213,14 +217,8 @@ public class Garage : MonoBehaviour
 			else{
 				if(_item.rotation.y != 0)
 				{
-					// lerpTime is shared with the slide lerp below, so easing the rotation also
-					// advances or caps the slide timer.
-					lerpTime += Time.deltaTime;
-					if (lerpTime > 1.0f) {
-						lerpTime = 1.0f;
-					} else {
-						_item.rotation = Quaternion.Lerp(_item.rotation, new Quaternion(_item.rotation.x, 0, 0, _item.rotation.w), lerpTime);
-					}
+					// At a factor of 1 the yaw left over is gone.
+					_item.rotation = Quaternion.Lerp(_item.rotation, new Quaternion(_item.rotation.x, 0, 0, _item.rotation.w), rotationLerpTime);
 				}
 			}
 		}
@@ -272,6 +270,7 @@ public class Garage : MonoBehaviour
 			// The snap target centres the nearest item found at the top of this frame.
 			targetPosition = new Vector3 (-_index * itemDistances, currentPosition.y, currentPosition.z);
 			lerpTime = 0;
+			rotationLerpTime = 0;
 			if (_index != currentSelected) {
 				currentSelected = _index;
 				if (OnSelectionChanged != null) {
@@ -294,9 +293,11 @@ public class Garage : MonoBehaviour
 
 	private void PcSpeedSwipe (int index)
 	{
-		// This call has no null check, unlike the guarded ones below, and the event can fire twice
-		// for one keypress.
-		OnSelectionChanged (index);
+		// A key that lands on the bus already centred raises the event here; a new index raises
+		// it below, so one keypress raises it once.
+		if (index == currentSelected && OnSelectionChanged != null) {
+			OnSelectionChanged (index);
+		}
 		// calculate the min map position with this we can control the movement offset
 		float _minMapPosition = -(vehicles.Length - 1) * itemDistances;
 		// With no drag running, this offset comes from the mouse moving since the last press or
@@ -317,6 +318,7 @@ public class Garage : MonoBehaviour
 		startPosition = currentPosition;
 		targetPosition = new Vector3 (-index * itemDistances, currentPosition.y, currentPosition.z);
 		lerpTime = 0;
+		rotationLerpTime = 0;
 		if (index != currentSelected) {
 			currentSelected = index;
 			if (OnSelectionChanged != null) {

@@ -30,8 +30,10 @@ public class InGameMainMenu : CMenu {
 	private void OnApplicationFocus (bool isFocus)
 	{
 		Logger.Log (Application.platform);
-		// Runs on both focus gain and focus loss, so the pause menu opens either way.
-		OnPause ();
+		// Only a focus loss opens the pause menu; regaining the focus leaves the game as it is.
+		if (!isFocus) {
+			OnPause ();
+		}
 	}
 
 	#endregion

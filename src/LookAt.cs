@@ -39,8 +39,8 @@ public class LookAt : MonoBehaviour
         // Applied in Euler space after the look rotation, e.g. the default tilts by -90 on x.
         look.eulerAngles += rotationOffSet;
 
-        // Zeroing a quaternion component rather than an Euler angle yields a non-normalised
-        // rotation, not a pure axis lock.
-        tr.rotation = new Quaternion(x ? 0 : look.x, y ? 0 : look.y, z ? 0 : look.z, look.w);
+        // A locked axis has its Euler angle zeroed.
+        Vector3 angles = look.eulerAngles;
+        tr.rotation = Quaternion.Euler(x ? 0 : angles.x, y ? 0 : angles.y, z ? 0 : angles.z);
     }
 }

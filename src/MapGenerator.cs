@@ -683,6 +683,7 @@ public class MapGenerator : MonoBehaviour
 		magnetCountOnStage = 0;
 		doublerCountOnStage = 0;
 		timeCountOnStage = 0;
+		shieldCountOnStage = 0;
 		
 		magnet = false;
 		time = false;
@@ -1088,6 +1089,7 @@ public class MapGenerator : MonoBehaviour
 									activators[i].SpawnPickup(pickups[4], false);
 									shieldCountOnStage++;
 								}
+								dropedPickup++;
 							}
 						}
 					}

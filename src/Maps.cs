@@ -22,6 +22,9 @@ public class Maps : MonoBehaviour {
 
 	private Vector3 currentPosition, startPosition, targetPosition;
 	private float lerpTime;
+	// Eases the maps that are not selected to their idle pose; advanced once a frame, restarted
+	// with each slide.
+	private float rotationLerpTime;
     /// <summary>
     /// idDarkness is not used.
     /// </summary>
@@ -164,6 +167,7 @@ public class Maps : MonoBehaviour {
 		// calculate the distance to the center determining the current selected item
 		int _index = 0;
 		float _distance = float.MaxValue;
+		rotationLerpTime = Mathf.Min (rotationLerpTime + Time.deltaTime, 1.0f);
 		for (int i = 0; i < maps.Length; i++) {
 			Transform _item = maps [i].transform;
 			float baseX = _item.position.x;
@@ -181,15 +185,8 @@ public class Maps : MonoBehaviour {
 			else{
 				if(_item.rotation.y != 0)
 				{
-					// lerpTime is shared with the slide lerp, so resetting maps also advances the
-					// slide timer.
-					lerpTime += Time.deltaTime;
-					if (lerpTime > 1.0f) {
-						lerpTime = 1.0f;
-					} else {
-						// Maps ease back to 30/180 degrees rather than to a zero yaw.
-						_item.rotation = Quaternion.Lerp (_item.rotation, Quaternion.Euler (30, 180, 0), lerpTime);
-					}
+					// Maps ease back to 30/180 degrees rather than to a zero yaw.
+					_item.rotation = Quaternion.Lerp (_item.rotation, Quaternion.Euler (30, 180, 0), rotationLerpTime);
 				}
 			}
 		}
@@ -221,6 +218,7 @@ public class Maps : MonoBehaviour {
 			// The snap target centres the map found nearest to zero at the top of this frame.
 			targetPosition = new Vector3 (-_index * itemDistances, currentPosition.y, currentPosition.z);
 			lerpTime = 0;
+			rotationLerpTime = 0;
 			if (_index != currentSelected) {
 				currentSelected = _index;
 				if (OnSelectionChanged != null) {

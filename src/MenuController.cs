@@ -58,8 +58,8 @@ public class MenuController : MonoBehaviour {
 			CMenu currentMenu = m_MenuStack.Count > 0 ? m_MenuStack.Peek() : null;
 			if (currentMenu != menu) {
 			    // Popups go on top without deactivating the menu below, so it stays active behind
-			    // them.
-			    state = MenuControllerState.Idle;
+			    // them; other requests wait until the popup's activation has finished.
+			    state = MenuControllerState.Switching;
 			    m_MenuStack.Push(menu);
 				menu.Activate(OnSwitchFinish);
             }

@@ -87,9 +87,9 @@ public class PostRenderEffect : MonoBehaviour
             float scaleX = 1f / effectParams.texSegmentsX;
             float scaleY = 1f / effectParams.texSegmentsY;
 
-            // Advances by fixedDeltaTime per rendered frame, so the step speed follows the frame
-            // rate.
-            texSegmentCurrTime-=Time.fixedDeltaTime;
+            // Counts down by the frame's time, so each cell lasts texSegmentTime seconds at any
+            // frame rate.
+            texSegmentCurrTime-=Time.deltaTime;
 
             if (texSegmentCurrTime <= 0)
             {

@@ -26,7 +26,7 @@ public class listaMagicArany : MonoBehaviour
 {
     public MagicItemCollection test;
 
-    void start(){
+    void Start(){
 
         // Indexes the first group and its first item, so listB and that group's listA must each
         // hold at least one entry or this throws.
