@@ -118,6 +118,16 @@ public class IronsourceManager : MonoBehaviour
         SupersonicEvents.onVideoStartEvent -= VideoStartEvent;
         SupersonicEvents.onVideoEndEvent -= VideoEndEvent;
 
+        //Interstitial Events
+
+        SupersonicEvents.onInterstitialInitSuccessEvent -= InterstitialInitSuccessEvent;
+        SupersonicEvents.onInterstitialReadyEvent -= InterstitialReadyEvent;
+        SupersonicEvents.onInterstitialLoadFailedEvent -= InterstitialLoadFailedEvent;
+        SupersonicEvents.onInterstitialShowSuccessEvent -= InterstitialShowSuccessEvent;
+        SupersonicEvents.onInterstitialShowFailedEvent -= InterstitialShowFailEvent;
+        SupersonicEvents.onInterstitialClickEvent -= InterstitialAdClickedEvent;
+        SupersonicEvents.onInterstitialOpenEvent -= InterstitialAdOpenedEvent;
+        SupersonicEvents.onInterstitialCloseEvent -= InterstitialAdClosedEvent;
     }
     //Rewarded  Video Events
     private void RewardedVideoInitSuccessEvent()
@@ -241,6 +251,9 @@ public class IronsourceManager : MonoBehaviour
     private void InterstitialShowFailEvent(SupersonicError error)
     {
         Logger.Log("InterstitialShowFailEvent, code :  " + error.getCode() + ", description : " + error.getDescription());
+        // No close event follows a failed show, so the close handler restores the volumes muted
+        // for it and requests the next interstitial.
+        InterstitialAdClosedEvent();
     }
     private void ISAvailability(bool available)
     {
@@ -299,9 +312,11 @@ public class IronsourceManager : MonoBehaviour
                 Debug.Log("Interstitial ready");
                 Supersonic.Agent.showInterstitial();
             }
-
-            Debug.Log("Interstitial NOT ready");
-            Supersonic.Agent.loadInterstitial();
+            else
+            {
+                Debug.Log("Interstitial NOT ready");
+                Supersonic.Agent.loadInterstitial();
+            }
         }
     }
     public void ShowInterstitial(string placement)
@@ -315,8 +330,11 @@ public class IronsourceManager : MonoBehaviour
                 Debug.Log("Interstitial ready");
                 Supersonic.Agent.showInterstitial(placement);
             }
-            Debug.Log("Interstitial NOT ready");
-            Supersonic.Agent.loadInterstitial();
+            else
+            {
+                Debug.Log("Interstitial NOT ready");
+                Supersonic.Agent.loadInterstitial();
+            }
         }
     }
     #endregion

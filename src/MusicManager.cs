@@ -83,11 +83,17 @@ public class MusicManager : MonoBehaviour
     {
         float delta=0;
         float F=aS.pitch;
-        // The loop runs to the end inside one frame, so only the final pitch f is heard.
-        while (delta<=1)
+        // One step a frame, so the pitch glides to f over two seconds of game time and waits while
+        // the game is paused.
+        StartCoroutine(LerpPitch());
+        IEnumerator LerpPitch()
         {
-            aS.pitch=Mathf.Lerp(F, f, delta);
-            delta+=Time.deltaTime*0.5f;
+            while (delta<=1)
+            {
+                aS.pitch=Mathf.Lerp(F, f, delta);
+                delta+=Time.deltaTime*0.5f;
+                yield return null;
+            }
         }
     }
 
@@ -105,19 +111,21 @@ public class MusicManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades out for half of fadeTime, swaps in the new clip once the volume hits 0, then fades in
-    /// for the other half.
+    /// Fades out for half of fadeTime, swaps in the new clip the first time the volume hits 0, then
+    /// fades in for the other half.
     /// </summary>
     IEnumerator FadeIn(AudioClip song, float pitch)
     {
         float count=0;
+        bool swapped=false;
         while (count<fadeTime)
         {
-            if (aS.volume==0)
+            if (aS.volume==0 && !swapped)
             {
                 aS.clip=song;
                 aS.pitch=pitch;
                 aS.Play();
+                swapped=true;
             }
 
             if (count<fadeTime/2)

@@ -126,8 +126,8 @@ public class SoundManager : MonoBehaviour {
 			sg2.soundGroupSource.volume = Random.Range (sg2.vol.x, sg2.vol.y);
 			_clip = sg2.clips [Random.Range (0, sg2.clips.Length)];
 		}
-		// A delayed play reads _clip or _clipD when it fires, so a later call in the meantime
-		// swaps the clip that plays.
+		// A delayed play puts back the clip drawn here when it fires, since later calls draw
+		// their own in the meantime.
 		if (delay > 0) {
 			StartCoroutine(DelaySound(sg2, delay));
 		} else {
@@ -136,7 +136,10 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	IEnumerator DelaySound(SoundGroup sg, float d) {
+		AudioClip clip = _clip, clipD = _clipD;
 		yield return new WaitForSeconds(d);
+		_clip = clip;
+		_clipD = clipD;
 		PlayClip(sg);
 	}
 	IEnumerator NextClip (AudioClip c) {
@@ -156,8 +159,11 @@ public class SoundManager : MonoBehaviour {
 					PlayDriverClip();
 				}else{
 					// A line that is still playing is faded out before the new one starts rather
-					// than being cut.
-					StartCoroutine (DelayPlayDriverClip());
+					// than being cut; a fade already running is replaced, not doubled.
+					if (driverFade != null) {
+						StopCoroutine (driverFade);
+					}
+					driverFade = StartCoroutine (DelayPlayDriverClip());
 				}
 			}
 		}else{
@@ -166,6 +172,7 @@ public class SoundManager : MonoBehaviour {
 		}
 	}
 	float _timer;
+	Coroutine driverFade;
 	void PlayDriverClip () {
 		driverSource.clip = _clipD;
 		BusDriver3D.Instance.DriverSpeak(driverSource.clip.length);

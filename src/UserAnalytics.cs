@@ -90,6 +90,10 @@ public class UserAnalytics : MonoBehaviour {
         if (focusStatus) {
             FocusBackOnGame(DateTime.Now.Ticks);
         }
+        else {
+            // A focus loss without a pause (an overlay) starts the time away as well.
+            focusoff = DateTime.Now.Ticks;
+        }
     }
 
     void OnApplicationPause(bool pauseStatus) { //elmegy a jatek
@@ -262,11 +266,11 @@ public class UserAnalytics : MonoBehaviour {
 
         int minutestoday = 0;
         //elozo session napja es mainak egyezese vizsgalat
-        if (DateTime.Today.Equals(new DateTime(SessionStarted))) { //ugyanazon a napon van
+        if (DateTime.Today.Equals(new DateTime(SessionStarted).Date)) { //ugyanazon a napon van
             SessionsOneDay++;
         }
         else {
-            if (DateTime.Today.Equals((new DateTime(SessionStarted)).AddDays(1))) { //tegnap volt elozo session
+            if (DateTime.Today.Equals((new DateTime(SessionStarted)).Date.AddDays(1))) { //tegnap volt elozo session
                 TrackEvent(eEvent.SessionOnOneDay, "SessionsPlayedOnOneDay", SessionsOneDay.ToString());
                 SessionsOneDay = 1;
                 //mai nap total playtimenak mentese es atalakitasa percre
