@@ -1,6 +1,7 @@
 // One short test a job of the Loading and level scenes (J18 to J33 of the jobs list), played
 // through host/. Road holds the helpers that both level test files use.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -129,9 +130,19 @@ public class LevelJobTests
         Assert.Equal(Enumerable.Range(-1, 10).Select(i => i * 10f), Road.Tiles.Select(t => t.transform.position.z).OrderBy(z => z));
         Assert.All(Road.Tiles.OrderBy(t => t.transform.position.z).Take(4), t => Assert.Equal(TileType.Free, t.activatedTileType));
 
-        // The debug god mode keeps the empty bus going through the obstacles it meets.
+        // The debug god mode keeps the empty bus going through the obstacles it meets. Each stage
+        // has its own power-ups: shields come in more than one stage.
         Play.Settings.debugGoodmode = true;
-        play.Frames(1200);
+        var shieldStages = new Dictionary<Pickups, int>();
+        for (int i = 0; i < 1200; i++)
+        {
+            play.Frames(1);
+            foreach (Pickups shield in Road.Tiles.SelectMany(t => t.GetComponentsInChildren<Pickups>()).Where(p => p.pickUpType == puType.Shield))
+            {
+                shieldStages.TryAdd(shield, MapGenerator.Instance.CurrentStage);
+            }
+        }
+        Assert.True(shieldStages.Values.Distinct().Count() > 1);
         Assert.True(Road.At.z > 250);
         float[] zs = Road.Tiles.Select(t => t.transform.position.z).OrderBy(z => z).ToArray();
         // Tiles that fell behind were moved ahead: still ten in a row, the last one far ahead.
@@ -385,6 +396,14 @@ public class LevelJobTests
     {
         Play play = Play.Menu();
         play.Run();
+        // Regaining the focus leaves the run going; a pause during the start's countdown starts
+        // it over, still one count a second.
+        play.Do("focus on");
+        Assert.False(play.Shown("Canvas/Pause"));
+        play.Click("Canvas/HUD/Pause");
+        play.Click("Canvas/Pause/Resume");
+        play.Frames(66);
+        Assert.Equal("2", play.Text("Canvas/HUD/Countdown"));
         play.Frames(240);
         play.Click("Canvas/HUD/Pause");
         Assert.True(play.Shown("Canvas/Pause"));
@@ -556,7 +575,9 @@ public class LevelJobTests
         Assert.Equal(0.005f, Shader.GetGlobalFloat("_Turn"));
         Assert.Equal(10f, Shader.GetGlobalFloat("_ZOff"));
 
-        // The fire truck's siren steps through its 2 x 2 sprite sheet, cell by cell.
+        // The fire truck's siren steps through its 2 x 2 sprite sheet, cell by cell, in game time
+        // (slowed by the start's slow motion, so after it).
+        play.PastCountdown();
         PostRenderEffect siren = Camera.main.GetComponent<PostRenderEffect>();
         Material material = (Material)typeof(PostRenderEffect).GetField("matPostRender", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(siren);
         string cells = "";
@@ -570,7 +591,9 @@ public class LevelJobTests
                 cells += cell;
             }
         }
-        Assert.StartsWith("0,1,2,3,0,", cells);
+        // Five or more cells, each followed by the next and the last by the first.
+        Assert.True(cells.Length >= 10, cells);
+        Assert.Contains(cells, "0,1,2,3,0,1,2,3,0,1,2,3,");
         Assert.Equal("siren_flash", material.GetTexture(Shader.PropertyToID("_MainTex")).name);
 
         // Billboards turn to the camera.

@@ -385,6 +385,22 @@ public class LevelRulesTests
         play.Cruise(200);
         sound.PlaySoundGroup("driver_LevelUp");
         Assert.Equal("driver_level_up", voice.clip.name);
+
+        // Two forced lines over a playing one: one fade, then the last line plays through.
+        sound.PlaySoundGroup("driver_Coll", -1, -1f, true);
+        sound.PlaySoundGroup("driver_Continue", -1, -1f, true);
+        play.Until(() => voice.clip.name == "driver_lets_go", 90, "the forced line");
+        play.Frames(30);
+        Assert.Equal(1f, voice.volume);
+
+        // A delayed line plays its own clip, not that of a line dropped in the meantime.
+        play.Cruise(200);
+        sound.PlaySoundGroup("driver_LevelUp");
+        play.Cruise(150);
+        sound.PlaySoundGroup("driver_EmoGood", 0, 1f);
+        sound.PlaySoundGroup("driver_Coll");
+        play.Cruise(70);
+        Assert.Equal("driver_great", voice.clip.name);
     }
 
     [Fact]
@@ -468,5 +484,7 @@ public class LevelRulesTests
         play.Crash();
         play.Click("Canvas/Continue/NoThanks");
         Assert.Equal(3, shown());
+        // A shown one is not also reported as not ready.
+        Assert.DoesNotContain(play.Printed.Zip(play.Printed.Skip(1)), pair => pair.First.StartsWith("[ads] interstitial shown") && pair.Second == "Interstitial NOT ready");
     }
 }

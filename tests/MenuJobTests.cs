@@ -87,8 +87,11 @@ public class MenuJobTests
     {
         Play play = Play.Menu(prefs: new (string, object)[] { ("bus_TUKTUK", true) });
         play.Click("Canvas/MenuMain/Garage");
+        int raised = 0;
+        GameHost.Find("Garage(Clone)").GetComponent<Garage>().OnSelectionChanged += index => raised++;
         play.Do("key RightArrow", "frames 60");
         Assert.Equal("TUKTUK", play.Text("Canvas/Garage/Name"));
+        Assert.Equal(1, raised);
         play.Click("Canvas/Garage/Select");
         Assert.True(play.Shown("Canvas/MenuMain"));
         play.Restart();
@@ -103,8 +106,11 @@ public class MenuJobTests
         Assert.Equal("CITY", play.Text("Canvas/Maps/Name"));
         Assert.False(play.Shown("Canvas/Maps/Puzzle"));
 
-        // One map to the right is a drag of 250 pixels to the left.
-        play.Do("drag -250", "frames 60");
+        // One map to the right is a drag of 250 pixels to the left; a shorter one snaps there,
+        // easing in over a second.
+        play.Do("drag -200", "frames 10");
+        Assert.InRange(GameHost.Find("Maps(Clone)/ItemsRoot").transform.position.x, -9.7f, -9f);
+        play.Do("frames 50");
         Assert.Equal("FOREST", play.Text("Canvas/Maps/Name"));
         Assert.Equal("0 / 3", play.Text("Canvas/Maps/Puzzle"));
         Assert.Equal("1.99 USD", play.Text("Canvas/Maps/Price"));
@@ -402,6 +408,11 @@ public class MenuJobTests
         play.Until(() => play.Shown("Canvas/Results"), 60, "the results");
         play.Click("Canvas/Results/Panel/Restart");
         Assert.Contains(FacebookAndroid.Events, e => e.Name == "GamePlayStarted");
+
+        // A focus lost and regained at once (an overlay) is no time away.
+        int focusBacks = FacebookAndroid.Events.Count(e => e.Name == "FocusBack");
+        play.Do("focus off", "focus on");
+        Assert.Equal(focusBacks, FacebookAndroid.Events.Count(e => e.Name == "FocusBack"));
 
         // Slots 6, 7 and 18: sessions, games played, videos for coins.
         string[] saved = Menus.AnalyticsSlots();

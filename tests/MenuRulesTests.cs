@@ -85,6 +85,10 @@ public class MenuRulesTests
         Assert.True(settings.Scenes[1].Unlocked);
         Assert.True(settings.GetBus("PANDA BUS").Unlocked);
         Assert.Equal(1, PlayerPrefs.GetInt("bus_PANDA BUS"));
+
+        // With every map complete, a piece has nowhere to go.
+        settings.AddPuzzlePieceToRandomScene();
+        Assert.Equal((3, 8), (PlayerPrefs.GetInt("scene_Forest"), PlayerPrefs.GetInt("scene_China")));
     }
 
     [Fact]
