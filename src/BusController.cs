@@ -605,7 +605,7 @@ public class BusController : MonoBehaviour
     /// </summary>
     private void ChangeLane(bool tap = false)
     {
-        TileActivator actualTAvtivator = MapGenerator.Instance.actualTileType;
+        TileActivator actualTile = MapGenerator.Instance.actualTileType;
         // The interpolation restarts from the current x, so an interrupted change continues
         // smoothly from where the bus is.
         laneChangePos = transform.position.x;
@@ -614,10 +614,10 @@ public class BusController : MonoBehaviour
            if (!tap)
              
         {
-            if ((sideOnLeft && actualTAvtivator.activatedTileType == TileType.Left) ||
-                 (!sideOnLeft && actualTAvtivator.activatedTileType == TileType.Right) ||
-                 (sideOnLeft && actualTAvtivator.activatedTileType == TileType.BarrierRight) ||
-                 (!sideOnLeft && actualTAvtivator.activatedTileType == TileType.BarrierLeft))
+            if ((sideOnLeft && actualTile.activatedTileType == TileType.Left) ||
+                 (!sideOnLeft && actualTile.activatedTileType == TileType.Right) ||
+                 (sideOnLeft && actualTile.activatedTileType == TileType.BarrierRight) ||
+                 (!sideOnLeft && actualTile.activatedTileType == TileType.BarrierLeft))
                 {
                     if (!tap)
                     {
@@ -1026,13 +1026,13 @@ public class BusController : MonoBehaviour
     /// </summary>
     private bool AreSpotsFull()
     {
-        int tmp = 0;
+        int vacantCount = 0;
         for (int i = 0; i < spots.Length; i++)
         {
             if (spots[i].isVacant)
-                tmp++;
+                vacantCount++;
         }
-        freeSpots = tmp - 1;
+        freeSpots = vacantCount - 1;
 
         if (ScoreController.Instance.KidsNumber >= GameSettings.Instance.ActualBus.spotNum) //spot size
         {
@@ -1063,12 +1063,12 @@ public class BusController : MonoBehaviour
 
         while (i < spots.Length && !found)
         {
-            Spot gi = spots[i];
-            if (!gi.isVacant)
+            Spot spot = spots[i];
+            if (!spot.isVacant)
             {
                 found = true;
-                gi.thisKid.FreeKid();
-                gi.isVacant = true;
+                spot.thisKid.FreeKid();
+                spot.isVacant = true;
             }
             ++i;
         }
@@ -1147,11 +1147,11 @@ public class BusController : MonoBehaviour
     {
         for (int i = 0; i < spots.Length; i++)
         {
-            Spot gi = spots[i];
-            if (!gi.isVacant)
+            Spot spot = spots[i];
+            if (!spot.isVacant)
             {
-                gi.thisKid.FreeKid();
-                gi.isVacant = true;
+                spot.thisKid.FreeKid();
+                spot.isVacant = true;
             }
         }
         if(bc.enabled)

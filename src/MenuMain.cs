@@ -181,8 +181,8 @@ public class MenuMain : CMenu
         Transform spot = go.transform.FindChild("spot");
         if (spot)
         {
-            sceneIndex = GameSettings.Instance.SelectedBus;
-            GameObject bus = Instantiate(Resources.Load(GameSettings.Instance.Buses[sceneIndex].MenuPrefabPath)) as GameObject;
+            int busIndex = GameSettings.Instance.SelectedBus;
+            GameObject bus = Instantiate(Resources.Load(GameSettings.Instance.Buses[busIndex].MenuPrefabPath)) as GameObject;
             ActualVehicleModel = bus;
             bus.transform.parent = spot;
             bus.transform.localScale = Vector3.one;
@@ -279,9 +279,7 @@ public class MenuMain : CMenu
             }
 
             CoinText.text = GameSettings.Instance.Coins.ToString();
-            int selectedScene = GameSettings.Instance.SelectedScene;
-            selectedScene = GameSettings.Instance.SelectedBus;
-            Logger.Log(selectedScene);
+            Logger.Log(GameSettings.Instance.SelectedBus);
 
             CreateMapAndVehicle();
             moveTime = 0f;
@@ -430,30 +428,30 @@ public class MenuMain : CMenu
     /// </summary>
     public void RandomGenerator()
     {
-        List<int> list = new List<int>();
+        List<int> unlockedBusIndices = new List<int>();
         for (int i = 0; i < GameSettings.Instance.Buses.Length; i++)
         {
             if (GameSettings.Instance.Buses[i].Unlocked)
-                list.Add(i);
+                unlockedBusIndices.Add(i);
 
         }
 
         if (GameSettings.Instance.unlockedBusNum > 1)
         {
-            GameSettings.Instance.SelectedBus = list[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedBusNum)];
+            GameSettings.Instance.SelectedBus = unlockedBusIndices[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedBusNum)];
             GameSettings.Instance.PlayWRandomBus = true;
         }
 
-        List<int> list2 = new List<int>();
+        List<int> unlockedSceneIndices = new List<int>();
         for (int i = 0; i < GameSettings.Instance.Scenes.Length; i++)
         {
             if (GameSettings.Instance.Scenes[i].Unlocked)
-                list2.Add(i);
+                unlockedSceneIndices.Add(i);
         }
 
         if (GameSettings.Instance.unlockedSceneNum > 1)
         {
-            GameSettings.Instance.SelectedScene = list2[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedSceneNum)];
+            GameSettings.Instance.SelectedScene = unlockedSceneIndices[UnityEngine.Random.Range(0, GameSettings.Instance.unlockedSceneNum)];
             GameSettings.Instance.PlayWRandomMap = true;
         }
         // The preview is rebuilt only when the fade-out ends.

@@ -463,7 +463,7 @@ public class UserAnalytics : MonoBehaviour {
                 case eUnlockType.buy: { scenes[index] = 3; break; }
             }
 
-            var difference = new TimeSpan((long)(PlayTime - ScenePlayTimeSinceLastUnlock));
+            var difference = new TimeSpan(PlayTime - ScenePlayTimeSinceLastUnlock);
 
             temp.Add("SceneName", GameSettings.Instance.Scenes[index].Name);
             temp.Add("UnlockedWith", Enum.GetName(typeof(eUnlockType), unlocktype));
@@ -534,7 +534,7 @@ public class UserAnalytics : MonoBehaviour {
             if (sendmessage == true) {
                 // The reported total play time is the PlayTime snapshot taken at the last bus
                 // unlock, not the current PlayTime.
-                var difference = new TimeSpan((long)(BusPlayTimeSinceLastUnlock));
+                var difference = new TimeSpan(BusPlayTimeSinceLastUnlock);
 
                 temp.Add("TotalPlayTime", string.Format("{0:D2} days, {1:D2} hrs, {2:D2} mins", difference.Days, difference.Hours, difference.Minutes));
                 temp.Add("TotalPlayTimeLong", BusPlayTimeSinceLastUnlock);
@@ -581,7 +581,7 @@ public class UserAnalytics : MonoBehaviour {
             }
 
             if (sendmessage == true) {
-                var difference = new TimeSpan((long)(ScenePlayTimeSinceLastUnlock));
+                var difference = new TimeSpan(ScenePlayTimeSinceLastUnlock);
 
                 temp.Add("TotalPlayTime", string.Format("{0:D2} days, {1:D2} hrs, {2:D2} mins", difference.Days, difference.Hours, difference.Minutes));
                 temp.Add("TotalPlayTimeLong", ScenePlayTimeSinceLastUnlock);
@@ -653,7 +653,7 @@ public class UserAnalytics : MonoBehaviour {
     /// </summary>
     /// <param name="quittime">Time when it is triggered.</param>
     private static void GameQuitEvent(long quittime) {
-        int minutestoday = 0;
+        int sessionMinutes = 0;
         //szessionok idejenek szamolasa egy resze
         SessionQuitDate = quittime;
         // A zero daily total means no stretch has been closed yet today, so the time is measured
@@ -661,13 +661,13 @@ public class UserAnalytics : MonoBehaviour {
         // focus.
         if (TotalSessionTimeOneDay == 0) { //akkor nem indult be minden
             TotalSessionTimeOneDay = SessionQuitDate - (SessionStarted); //ido lezarasa
-            minutestoday = (int)((new TimeSpan(SessionQuitDate - (SessionStarted))).TotalMinutes); //total playtime of sessions of a day
-            TrackEvent(eEvent.SessionPlayTime, "SessionPlayTime", Convert.ToString(minutestoday));
+            sessionMinutes = (int)((new TimeSpan(SessionQuitDate - (SessionStarted))).TotalMinutes); //playtime of this stretch
+            TrackEvent(eEvent.SessionPlayTime, "SessionPlayTime", Convert.ToString(sessionMinutes));
         }
         else { //akkor beindult minden
             TotalSessionTimeOneDay += SessionQuitDate - (focuson); //ido lezarasa
-            minutestoday = (int)((new TimeSpan(SessionQuitDate - (focuson))).TotalMinutes); //total playtime of sessions of a day
-            TrackEvent(eEvent.SessionPlayTime, "SessionPlayTime", Convert.ToString(minutestoday));
+            sessionMinutes = (int)((new TimeSpan(SessionQuitDate - (focuson))).TotalMinutes); //playtime of this stretch
+            TrackEvent(eEvent.SessionPlayTime, "SessionPlayTime", Convert.ToString(sessionMinutes));
         }
 
         // Both values are saved on every quit or pause, so the next launch can compute the time
@@ -831,23 +831,23 @@ public class UserAnalytics : MonoBehaviour {
         // back, using these same keys.
         Hashtable data = new Hashtable();
 
-        ArrayList listt = new ArrayList();
+        ArrayList analyticsList = new ArrayList();
         foreach (string s in userAnalytics) {
-            listt.Add(s.ToString());
+            analyticsList.Add(s.ToString());
         }
-        data["UAS"] = listt;
+        data["UAS"] = analyticsList;
 
-        ArrayList listt2 = new ArrayList();
+        ArrayList busList = new ArrayList();
         foreach (int s in buses) {
-            listt2.Add(s.ToString());
+            busList.Add(s.ToString());
         }
-        data["BUD"] = listt2;
+        data["BUD"] = busList;
 
-        ArrayList listt3 = new ArrayList();
+        ArrayList sceneList = new ArrayList();
         foreach (int s in scenes) {
-            listt3.Add(s.ToString());
+            sceneList.Add(s.ToString());
         }
-        data["SUD"] = listt3;
+        data["SUD"] = sceneList;
 
         return data;
     }
@@ -859,11 +859,10 @@ public class UserAnalytics : MonoBehaviour {
     /// <param name="name">Name of the parameter</param>
     /// <param name="description">Parameter</param>
     public static void TrackEvent(eEvent e, string name, string description) {
-        eEvent eve = e;
         Dictionary<string, object> dic = new Dictionary<string, object>();
         dic.Add(name, description);
 
-        ReportEvent(eve, dic);
+        ReportEvent(e, dic);
     }
 
     /// <summary>
