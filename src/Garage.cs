@@ -67,7 +67,7 @@ public class Garage : MonoBehaviour
 	{
 		// Each preview is a fresh instance under a per-index holder object, so rotations and tints
 		// apply to the holder's subtree only.
-		GameObject _item = (GameObject)Instantiate (asset.gameObject);
+		GameObject _item = Instantiate (asset.gameObject);
 		_item.transform.position = Vector3.zero;
 		_item.transform.rotation = Quaternion.identity;
 		_item.transform.parent = parent;

@@ -101,7 +101,7 @@ public class Giftmenu : CMenu
 				Destroy(_tItem.GetChild(i).gameObject);
 			}
 
-			giftBox = (GameObject)Instantiate(boxPre);
+			giftBox = Instantiate(boxPre);
 			giftBox.transform.localScale = Vector3.one;
 			giftBox.transform.parent = goItem.transform;
 			giftBox.transform.localPosition = new Vector3(0, -3.4f, 2.5f);

@@ -166,10 +166,10 @@ public class MapGenerator : MonoBehaviour
 	{
 		mapPartTiles = new Dictionary<MapType, List<List<MapTile>>>();
 		
-		XmlDocument orb = new XmlDocument();
-		orb.LoadXml(MapDatas.text);
+		XmlDocument xmlDoc = new XmlDocument();
+		xmlDoc.LoadXml(MapDatas.text);
 		
-		XmlElement allParts = orb.DocumentElement;
+		XmlElement allParts = xmlDoc.DocumentElement;
 		
 		// Walks every MapType before Unknown, so the XML root needs a child element named after
 		// each one; a missing element makes part null and IsEmpty throws.
@@ -233,10 +233,10 @@ public class MapGenerator : MonoBehaviour
 			// this order.
 			for(int j = 0; j < borders.Length; j++)
 			{
-				GameObject borderL = Instantiate(borders[j], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject borderL = Instantiate(borders[j], Vector3.zero, Quaternion.identity);
 				borderL.transform.parent = GO.transform;
 				
-				GameObject borderR = Instantiate(borders[j], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject borderR = Instantiate(borders[j], Vector3.zero, Quaternion.identity);
 				// Negating the x scale mirrors the same prefab so it serves as the right-hand
 				// border.
 				borderR.transform.localScale = new Vector3(-borderR.transform.localScale.x, borderR.transform.localScale.y, borderR.transform.localScale.z);
@@ -311,7 +311,7 @@ public class MapGenerator : MonoBehaviour
 			
 			for(int j = 0; j < freeTile.Length; j++)
 			{
-				GameObject go = Instantiate(freeTile[j], Vector3.zero, rot) as GameObject;
+				GameObject go = Instantiate(freeTile[j], Vector3.zero, rot);
 				Addground (go);
 				
 				activator.AddTile(go, TileType.Free);
@@ -319,7 +319,7 @@ public class MapGenerator : MonoBehaviour
 			
 			for(int j = 0; j < leftTiles.Length; j++)
 			{
-				GameObject go = Instantiate(leftTiles[j], Vector3.zero, rot) as GameObject;
+				GameObject go = Instantiate(leftTiles[j], Vector3.zero, rot);
 				Addground (go);
 				
 				activator.AddTile(go, TileType.Left);
@@ -327,21 +327,21 @@ public class MapGenerator : MonoBehaviour
 			
 			for(int j = 0; j < rightTiles.Length; j++)
 			{
-				GameObject go = Instantiate(rightTiles[j], Vector3.zero, rot) as GameObject;
+				GameObject go = Instantiate(rightTiles[j], Vector3.zero, rot);
 				Addground (go);
 				activator.AddTile(go, TileType.Right);
 			}
 			
 			for(int j = 0; j < middleTiles.Length; j++)
 			{
-				GameObject go = Instantiate(middleTiles[j], Vector3.zero, rot) as GameObject;
+				GameObject go = Instantiate(middleTiles[j], Vector3.zero, rot);
 				Addground (go);	
 				activator.AddTile(go, TileType.Middle);
 			}
 			
 			for(int j = 0; j < barriers.Length; j++)
 			{
-				GameObject go = Instantiate(barriers[j], Vector3.zero, rot) as GameObject;
+				GameObject go = Instantiate(barriers[j], Vector3.zero, rot);
 				Addground (go);				
 				// Barrier prefabs alternate: even indices are left barriers, odd are right.
 				activator.AddTile(go, (j % 2 == 0) ? TileType.BarrierLeft : TileType.BarrierRight);
@@ -349,16 +349,16 @@ public class MapGenerator : MonoBehaviour
 			
 			for(int j = 0; j < junction.Length; j++)
 			{
-				GameObject go = Instantiate(junction[j], Vector3.zero, rot) as GameObject;                
+				GameObject go = Instantiate(junction[j], Vector3.zero, rot);                
                 Addground(go);
                 activator.AddTile(go, TileType.Junction);
 			}
 			
-			GameObject goSchool = Instantiate(school, Vector3.zero, rot) as GameObject;
+			GameObject goSchool = Instantiate(school, Vector3.zero, rot);
             Addground(goSchool);
             activator.AddTile(goSchool, TileType.SchoolZone);
 			
-			GameObject goFront = Instantiate(frontTraffic, Vector3.zero, rot) as GameObject;
+			GameObject goFront = Instantiate(frontTraffic, Vector3.zero, rot);
             Addground(goFront);
             activator.AddTile(goFront, TileType.FrontTraffic);
 		}
@@ -366,11 +366,10 @@ public class MapGenerator : MonoBehaviour
 	
 	int ItemSlots(GameObject go)
 	{
-		Transform slotGame  = go.transform.FindChild("items");
+		Transform items  = go.transform.FindChild("items");
         
-		if(slotGame !=null){
-			int slots  = slotGame.childCount;
-			return slots;
+		if(items !=null){
+			return items.childCount;
 		}
 		
 		return 0;
@@ -378,11 +377,10 @@ public class MapGenerator : MonoBehaviour
 	
 	int KidSlots(GameObject go)
 	{
-		Transform kidslotGame  = go.transform.FindChild("kidPositions");
+		Transform kidPositions  = go.transform.FindChild("kidPositions");
 		
-		if(kidslotGame != null){
-			int kidslots  = kidslotGame.childCount;
-			return kidslots;			
+		if(kidPositions != null){
+			return kidPositions.childCount;
 		}
 		
 		return 0;
@@ -1008,7 +1006,7 @@ public class MapGenerator : MonoBehaviour
 						tileCounter--;
 					}
 
-					if(spawnWord && (int)GameSettings.Instance.tutorialState == 0 && GameSettings.Instance.WordGameAvailable)
+					if(spawnWord && GameSettings.Instance.tutorialState == TutorialStates.None && GameSettings.Instance.WordGameAvailable)
 					{
 						if(spawnWordTileCounter == 0)
 						{

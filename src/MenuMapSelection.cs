@@ -33,7 +33,7 @@ public class MenuMapSelection : CMenu
         base.Awake();
         // Spawned once and kept hidden; OnEnable and OnDisable show and hide it together with this
         // menu.
-        var mapsGO = Instantiate((mapsPrefab.gameObject), Vector3.zero, Quaternion.identity) as GameObject;
+        var mapsGO = Instantiate(mapsPrefab.gameObject, Vector3.zero, Quaternion.identity);
         mapsInstance = mapsGO.GetComponent<Maps>();
         selectBtnText = selectBtn.GetComponentInChildren<Text>();
         mapsGO.SetActive(false);

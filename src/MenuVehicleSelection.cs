@@ -35,7 +35,7 @@ public class MenuVehicleSelection : CMenu
     {
         base.Awake();
         // The garage is created once per menu and kept hidden until the menu is enabled.
-        var newObject=Instantiate(garagePrefab.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+        var newObject=Instantiate(garagePrefab.gameObject, Vector3.zero, Quaternion.identity);
         garageInstance=newObject.GetComponent<Garage>();
         selectBtnText=selectBtn.GetComponentInChildren<Text>();
         newObject.SetActive(false);

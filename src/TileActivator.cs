@@ -189,7 +189,7 @@ public class TileActivator : MonoBehaviour
 				Transform kpos = freepos[rand].pos; 
 
 				// kids must be non-empty or Random.Range(0, 0) returns 0 and the lookup throws.
-				GameObject createdKid = Instantiate(kids[UnityEngine.Random.Range(0, kids.Length)], kpos.position, kpos.rotation) as GameObject;
+				GameObject createdKid = Instantiate(kids[UnityEngine.Random.Range(0, kids.Length)], kpos.position, kpos.rotation);
 				createdKid.transform.parent = transform;
 
 				freepos.RemoveAt(rand);
@@ -221,7 +221,7 @@ public class TileActivator : MonoBehaviour
 			{
 				Transform ipos = t.itemPositions[ UnityEngine.Random.Range(0, t.itemPositions.Length) ]; 
 				
-				GameObject item = Instantiate(pickupItem.gameObject, ipos.position, Quaternion.identity) as GameObject;
+				GameObject item = Instantiate(pickupItem.gameObject, ipos.position, Quaternion.identity);
 				// Parented to the slot so the pickup moves with the tile.
 				item.transform.parent = ipos;
 				
