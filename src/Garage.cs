@@ -85,17 +85,17 @@ public class Garage : MonoBehaviour
 		// relies on both sharing the same index.
 		vehicles = new GameObject[_vehicles.Length];
 		for (int i = 0; i < vehicles.Length; i++) {
-			GameObject _map = new GameObject ("Item" + i);
+			GameObject _holder = new GameObject ("Item" + i);
 			GameObject _menuGaragePrefab =  (GameObject)Resources.Load (_vehicles [i].MenuPrefabPath);
 
-			AddVehicle(_map.transform, _menuGaragePrefab.gameObject);
-			_map.transform.parent = ItemsRoot;
-			_map.transform.position = new Vector3 (i * itemDistances, 0, 0);
-			_map.transform.rotation = Quaternion.identity;
-			vehicles [i] = _map;
+			AddVehicle(_holder.transform, _menuGaragePrefab.gameObject);
+			_holder.transform.parent = ItemsRoot;
+			_holder.transform.position = new Vector3 (i * itemDistances, 0, 0);
+			_holder.transform.rotation = Quaternion.identity;
+			vehicles [i] = _holder;
 			// The whole subtree must be on this object's layer, because the render camera culls
 			// everything else.
-			MoveToLayer (_map.transform, this.gameObject.layer);
+			MoveToLayer (_holder.transform, this.gameObject.layer);
 		}
 		// move item root to zero
 		ItemsRoot.position = Vector3.zero;
@@ -234,9 +234,7 @@ public class Garage : MonoBehaviour
 				PcSpeedSwipe (MenuVehicleSelection.actualBusIndex + 1);
 		}
 		if (Input.GetKeyDown (KeyCode.UpArrow)) {
-			int _index1 = GameSettings.Instance.Buses.Length - 1;
-
-			PcSpeedSwipe (_index1);
+			PcSpeedSwipe (GameSettings.Instance.Buses.Length - 1);
 		}
 		if (Input.GetKeyDown (KeyCode.DownArrow)) {
 			PcSpeedSwipe (0);

@@ -44,7 +44,7 @@ public class IngameMenuController : MonoBehaviour
 
     public Image timer;
     public Image timerIcon;
-    float bTScale;
+    float savedTimeScale;
     float mTimer;
 
     private static IngameMenuController m_instance = null;
@@ -106,11 +106,11 @@ public class IngameMenuController : MonoBehaviour
     {
         if (Time.timeScale == 0.1f)
         {
-            Time.timeScale = bTScale;
+            Time.timeScale = savedTimeScale;
         }
         else
         {
-            bTScale = Time.timeScale;
+            savedTimeScale = Time.timeScale;
             Time.timeScale = 0.1f;
         }
     }

@@ -10,7 +10,7 @@ public class IronsourceManager : MonoBehaviour
 {
     private string uniqueUserId;
     [SerializeField] bool rewarded;
-    bool rewardedVideoAd;
+    bool rewardedVideoAvailable;
 
     private string appKey = "YOUR_IRONSOURCE_APP_KEY";
 
@@ -176,7 +176,7 @@ public class IronsourceManager : MonoBehaviour
     /// </summary>
     private void VideoAvailabilityChangedEvent(bool available)
     {
-        rewardedVideoAd = available;
+        rewardedVideoAvailable = available;
     }
     private void VideoStartEvent()
     {
@@ -199,7 +199,7 @@ public class IronsourceManager : MonoBehaviour
     public void ShowRewardedVideo(Action<bool> result = null)
     {
         rewarded = false;
-        if (rewardedVideoAd)
+        if (rewardedVideoAvailable)
         {
             // Muted only for a video that is shown; its close event restores the volumes.
             GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
@@ -215,16 +215,16 @@ public class IronsourceManager : MonoBehaviour
     /// <summary>
     /// Same as the overload above, but passes a placement name to the SDK.
     /// </summary>
-    public void ShowRewardedVideo(string palcement, Action<bool> result = null)
+    public void ShowRewardedVideo(string placement, Action<bool> result = null)
     {
         rewarded = false;
-        if (rewardedVideoAd)
+        if (rewardedVideoAvailable)
         {
             // Muted only for a video that is shown; its close event restores the volumes.
             GameSettings.Instance.Mixer.SetFloat("MusicVol", -80);
             GameSettings.Instance.Mixer.SetFloat("soundVol", -80);
             showRewardVideoResult = result;
-            Supersonic.Agent.showRewardedVideo(palcement);
+            Supersonic.Agent.showRewardedVideo(placement);
         }
         else if (result != null)
         {

@@ -180,8 +180,8 @@ public class ScoreController : MonoBehaviour
     /// <summary>
     /// update the score bar
     /// </summary>
-    /// <param name="i"></param>
-    void SetNumber(int i)
+    /// <param name="fame"></param>
+    void SetNumber(int fame)
     {
         if (gs == null)
         {
@@ -193,8 +193,8 @@ public class ScoreController : MonoBehaviour
         // example with thresholds 10 and 25 and fame 16 it shows 6/15 and fills 0.4.
         if (GameSettings.Instance.Level != 1 && GameSettings.Instance.Level != 10)
         {
-            counter.text = (i - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]) + "/" + (GameSettings.Instance.levels[GameSettings.Instance.Level - 1] - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]);
-            FameIndicator.fillAmount = (float)(i - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]) / (float)(GameSettings.Instance.levels[GameSettings.Instance.Level - 1] - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]);
+            counter.text = (fame - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]) + "/" + (GameSettings.Instance.levels[GameSettings.Instance.Level - 1] - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]);
+            FameIndicator.fillAmount = (float)(fame - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]) / (float)(GameSettings.Instance.levels[GameSettings.Instance.Level - 1] - GameSettings.Instance.levels[GameSettings.Instance.Level - 2]);
         }
         else if (GameSettings.Instance.Level == 10)
         {
@@ -203,18 +203,18 @@ public class ScoreController : MonoBehaviour
         }
         else
         {
-            counter.text = i + "/" + GameSettings.Instance.levels[GameSettings.Instance.Level - 1];
-            FameIndicator.fillAmount = (float)i / (float)GameSettings.Instance.levels[GameSettings.Instance.Level - 1];
+            counter.text = fame + "/" + GameSettings.Instance.levels[GameSettings.Instance.Level - 1];
+            FameIndicator.fillAmount = (float)fame / (float)GameSettings.Instance.levels[GameSettings.Instance.Level - 1];
 
         }
     }
     /// <summary>
     /// adds coin if the param is true
     /// </summary>
-    /// <param name="b"></param>
-    public void AddCoin(bool b)
+    /// <param name="add"></param>
+    public void AddCoin(bool add)
     {
-        if (b)
+        if (add)
         {
             // While doubling is on each coin counts twice.
             if (doubling)

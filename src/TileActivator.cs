@@ -41,8 +41,8 @@ public class TileActivator : MonoBehaviour
 			// Deactivated so only the tile chosen by ActivateTile is visible.
 			tileObject.SetActive(false);
 
-			int brkCount = tileObject.transform.childCount;
-			for(int i = 0; i < brkCount; ++i)
+			int childCount = tileObject.transform.childCount;
+			for(int i = 0; i < childCount; ++i)
 			{
 				GameObject child = tileObject.transform.GetChild(i).gameObject;
 				// Children named "brks" or "brk" are hidden once here and never re-enabled by this
