@@ -37,12 +37,12 @@ public class LocalNotification : MonoBehaviour
             if (scene != null)
             {
                 // Only scenes with three or fewer missing pieces trigger the map reminder.
-                int i = (int)scene.maxPuzzlePieces - (int)scene.actualPuzzlePiece;
-                if(i<=3)
+                int missingPieces = (int)scene.maxPuzzlePieces - (int)scene.actualPuzzlePiece;
+                if(missingPieces<=3)
                 {
                     // This reuses request code 2, so it replaces any Daily Wordgame reminder
                     // scheduled just above.
-                    NewNotification(UnityEngine.Random.Range(3600, 36000), "New map is almost unlocked.", "There are only "+i+" puzzle pieces missing to unlock the next track.", "New map", 2, true);
+                    NewNotification(UnityEngine.Random.Range(3600, 36000), "New map is almost unlocked.", "There are only "+missingPieces+" puzzle pieces missing to unlock the next track.", "New map", 2, true);
                 }
             }
         }
@@ -64,10 +64,10 @@ public class LocalNotification : MonoBehaviour
                 }
                 if (scene != null)
                 {
-                    int i = (int)scene.maxPuzzlePieces - (int)scene.actualPuzzlePiece;
-                    if (i <= 3)
+                    int missingPieces = (int)scene.maxPuzzlePieces - (int)scene.actualPuzzlePiece;
+                    if (missingPieces <= 3)
                     {
-                        NewNotification(UnityEngine.Random.Range(3600, 36000), "New map is almost unlocked.", "There are only " + i + " puzzle pieces missing to unlock the next track.", "New map", 2, true);
+                        NewNotification(UnityEngine.Random.Range(3600, 36000), "New map is almost unlocked.", "There are only " + missingPieces + " puzzle pieces missing to unlock the next track.", "New map", 2, true);
                     }
                 }
             }
@@ -78,18 +78,18 @@ public class LocalNotification : MonoBehaviour
     {
         GameSceneInfo scene = null;
         // Starting at 100 means a scene missing 100 or more pieces is never chosen.
-        int n = 100;
+        int fewestMissing = 100;
         // The last scene is never examined, since the loop stops one short of the array length.
         for (int i = 0; i < GameSettings.Instance.Scenes.Length - 1; i++)
         {
-            int g = (int)GameSettings.Instance.Scenes[i].maxPuzzlePieces - (int)GameSettings.Instance.Scenes[i].actualPuzzlePiece;
+            int missing = (int)GameSettings.Instance.Scenes[i].maxPuzzlePieces - (int)GameSettings.Instance.Scenes[i].actualPuzzlePiece;
             // Scenes with no missing pieces are skipped; the one with the fewest missing pieces
             // wins, e.g. 5 and 2 missing picks the scene with 2.
-            if (g != 0)
+            if (missing != 0)
             {
-                if (n > g)
+                if (fewestMissing > missing)
                 {
-                    n = g;
+                    fewestMissing = missing;
                     scene = GameSettings.Instance.Scenes[i];
                 }
             }
@@ -99,14 +99,14 @@ public class LocalNotification : MonoBehaviour
 
     static int CountChars(string value)
     {
-        int retorno = 0;
+        int count = 0;
         // Each '*' counts as one letter still missing; a null string would throw here.
         foreach (var s in value)
         {
             if (s == '*')
-                retorno += 1;
+                count += 1;
         }
-        return retorno;
+        return count;
     }
 
     int FreeGiftTime()

@@ -79,18 +79,18 @@ public class MusicManager : MonoBehaviour
         }
     }
 
-    public void SetLerpSpeed(float f)
+    public void SetLerpSpeed(float targetPitch)
     {
         float delta=0;
-        float F=aS.pitch;
-        // One step a frame, so the pitch glides to f over two seconds of game time and waits while
-        // the game is paused.
+        float startPitch=aS.pitch;
+        // One step a frame, so the pitch glides to targetPitch over two seconds of game time and
+        // waits while the game is paused.
         StartCoroutine(LerpPitch());
         IEnumerator LerpPitch()
         {
             while (delta<=1)
             {
-                aS.pitch=Mathf.Lerp(F, f, delta);
+                aS.pitch=Mathf.Lerp(startPitch, targetPitch, delta);
                 delta+=Time.deltaTime*0.5f;
                 yield return null;
             }
@@ -107,14 +107,14 @@ public class MusicManager : MonoBehaviour
         {
             StopCoroutine(currentCorutine);
         }
-        currentCorutine=StartCoroutine(FadeIn(music, pitch));
+        currentCorutine=StartCoroutine(CrossFade(music, pitch));
     }
 
     /// <summary>
     /// Fades out for half of fadeTime, swaps in the new clip the first time the volume hits 0, then
     /// fades in for the other half.
     /// </summary>
-    IEnumerator FadeIn(AudioClip song, float pitch)
+    IEnumerator CrossFade(AudioClip song, float pitch)
     {
         float count=0;
         bool swapped=false;

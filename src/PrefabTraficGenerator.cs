@@ -153,12 +153,12 @@ public class PrefabTraficGenerator : MonoBehaviour
     public void ResetAllCar()
     {
         for (int i=0;i<StartSpots.Count;i++) {
-            Transform Spot = StartSpots[i].transform;
-            if (Spot.childCount >0) {
+            Transform spot = StartSpots[i].transform;
+            if (spot.childCount >0) {
                 // Each child on a spot must carry a Car component, or this call fails.
-                for (int j = 0; j < Spot.childCount; j++)
+                for (int j = 0; j < spot.childCount; j++)
                 {
-                    Spot.GetChild(j).GetComponent<Car>().ResetCar();
+                    spot.GetChild(j).GetComponent<Car>().ResetCar();
                    
                 }
                 

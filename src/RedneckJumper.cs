@@ -21,16 +21,16 @@ public class RedneckJumper : MonoBehaviour
         }
     }
 
-    IEnumerator Jump(GameObject enemy)
+    IEnumerator Jump(GameObject holder)
     {
-        Vector3 originalHolderPos = enemy.gameObject.transform.localPosition;
+        Vector3 originalHolderPos = holder.transform.localPosition;
 
         // The holder rises by jumpSpeed units per second until it is jumpHeight above where it
         // began; x and z stay fixed at their starting values.
-        while (enemy.gameObject.transform.localPosition.y < originalHolderPos.y + jumpHeight)
+        while (holder.transform.localPosition.y < originalHolderPos.y + jumpHeight)
         {
-            Vector3 holderPos = new Vector3(originalHolderPos.x, enemy.gameObject.transform.localPosition.y + Time.deltaTime * jumpSpeed, originalHolderPos.z);
-            enemy.gameObject.transform.localPosition = holderPos;
+            Vector3 holderPos = new Vector3(originalHolderPos.x, holder.transform.localPosition.y + Time.deltaTime * jumpSpeed, originalHolderPos.z);
+            holder.transform.localPosition = holderPos;
 
             yield return null;
         }

@@ -90,15 +90,15 @@ public class SceneUnlocker : CMenu
 
         // The bus is placed only if the map preview has a child named "spot"; the description is
         // set either way.
-        Transform wheel = map.transform.FindChild("spot");
+        Transform spot = map.transform.FindChild("spot");
 
-        if (wheel)
+        if (spot)
         {
             int index=GameSettings.Instance.SelectedBus;
 
             GameObject go = Instantiate(Resources.Load(GameSettings.Instance.GetBus(GameSettings.Instance.RandomScene.unlockedBus).MenuPrefabPath)) as GameObject;
 
-            go.transform.parent=wheel;
+            go.transform.parent=spot;
             go.transform.localScale=Vector3.one;
             go.transform.localPosition=Vector3.zero;
             go.transform.localRotation=Quaternion.identity;

@@ -69,7 +69,7 @@ public class SoundManager : MonoBehaviour {
 			}
 		}
 	}
-	SoundGroup lookupClip(string name){
+	SoundGroup lookupGroup(string name){
 		SoundGroup sg;
 		soundGroups.TryGetValue(name,out sg);
 		return sg;
@@ -83,10 +83,10 @@ public class SoundManager : MonoBehaviour {
 	/// the clip array throws as well.
 	/// </summary>
 	public void PlaySoundGroup(string name , int track=-1, float delay=-1, bool _driverForceSpeak=false){
-		SoundGroup sg2 = lookupClip(name);
+		SoundGroup sg = lookupGroup(name);
 		// Any group whose name contains "driver_" goes to the shared driver source instead of its
 		// own source, and its clip waits in _clipD.
-		if(sg2.name.Contains("driver_")){
+		if(sg.name.Contains("driver_")){
 			if(driverSource==null){
 				// The driver source is created lazily and routed to the mixer group of whichever
 				// driver group plays first.
@@ -97,7 +97,7 @@ public class SoundManager : MonoBehaviour {
 				driverSource.maxDistance = 150;
 				driverSource.playOnAwake = false;
 				driverSource.spatialBlend = 0;
-				driverSource.outputAudioMixerGroup = sg2.mixerGroup;
+				driverSource.outputAudioMixerGroup = sg.mixerGroup;
 			}
 			driverSource.pitch = 1.1f;
 			driverSource.volume = Random.Range (0.85f, 1f);
@@ -105,33 +105,33 @@ public class SoundManager : MonoBehaviour {
 				driverForceSpeak = true;	
 			}
 			if(track>-1){
-				_clipD = sg2.clips[track];
+				_clipD = sg.clips[track];
 			}else{
 				// Random.Range with ints excludes the upper bound, so every index stays inside the
 				// clip array.
-				_clipD = sg2.clips[Random.Range(0,sg2.clips.Length)];
+				_clipD = sg.clips[Random.Range(0,sg.clips.Length)];
 			}
 		}else{
-			if (sg2.soundGroupSource == null) {
-				sg2.soundGroupSource = gameObject.AddComponent<AudioSource> ();
-				sg2.soundGroupSource.dopplerLevel = 0;
-				sg2.soundGroupSource.rolloffMode = AudioRolloffMode.Linear;
-				sg2.soundGroupSource.minDistance = 20;
-				sg2.soundGroupSource.maxDistance = 150;
-				sg2.soundGroupSource.playOnAwake = false;
-				sg2.soundGroupSource.spatialBlend = 0;
-				sg2.soundGroupSource.outputAudioMixerGroup = sg2.mixerGroup;
+			if (sg.soundGroupSource == null) {
+				sg.soundGroupSource = gameObject.AddComponent<AudioSource> ();
+				sg.soundGroupSource.dopplerLevel = 0;
+				sg.soundGroupSource.rolloffMode = AudioRolloffMode.Linear;
+				sg.soundGroupSource.minDistance = 20;
+				sg.soundGroupSource.maxDistance = 150;
+				sg.soundGroupSource.playOnAwake = false;
+				sg.soundGroupSource.spatialBlend = 0;
+				sg.soundGroupSource.outputAudioMixerGroup = sg.mixerGroup;
 			}
-			sg2.soundGroupSource.pitch = Random.Range (sg2.pitch.x, sg2.pitch.y);
-			sg2.soundGroupSource.volume = Random.Range (sg2.vol.x, sg2.vol.y);
-			_clip = sg2.clips [Random.Range (0, sg2.clips.Length)];
+			sg.soundGroupSource.pitch = Random.Range (sg.pitch.x, sg.pitch.y);
+			sg.soundGroupSource.volume = Random.Range (sg.vol.x, sg.vol.y);
+			_clip = sg.clips [Random.Range (0, sg.clips.Length)];
 		}
 		// A delayed play puts back the clip drawn here when it fires, since later calls draw
 		// their own in the meantime.
 		if (delay > 0) {
-			StartCoroutine(DelaySound(sg2, delay));
+			StartCoroutine(DelaySound(sg, delay));
 		} else {
-			PlayClip(sg2);
+			PlayClip(sg);
 		}
 	}
 
@@ -151,10 +151,10 @@ public class SoundManager : MonoBehaviour {
 		driverSource.Play();
 		nextClipCount--;
 	}
-	void PlayClip (SoundGroup sg2) {
-		if(sg2.name.Contains("driver_")){
+	void PlayClip (SoundGroup sg) {
+		if(sg.name.Contains("driver_")){
 			// Outside the cooldown and without a force flag, the driver line is dropped silently.
-			if(isDriverMuted() || driverForceSpeak){
+			if(isDriverMuteOver() || driverForceSpeak){
 				if(!driverSource.isPlaying){
 					PlayDriverClip();
 				}else{
@@ -167,8 +167,8 @@ public class SoundManager : MonoBehaviour {
 				}
 			}
 		}else{
-			sg2.soundGroupSource.clip = _clip;
-			sg2.soundGroupSource.Play();
+			sg.soundGroupSource.clip = _clip;
+			sg.soundGroupSource.Play();
 		}
 	}
 	float _timer;
@@ -179,7 +179,7 @@ public class SoundManager : MonoBehaviour {
 
 		driverSource.Play();
 		driverForceSpeak = false;
-		// Stamping the start time begins the driverMute cooldown that isDriverMuted checks.
+		// Stamping the start time begins the driverMute cooldown that isDriverMuteOver checks.
 		_timer = Time.time;
 	}
 	IEnumerator DelayPlayDriverClip () {
@@ -201,7 +201,7 @@ public class SoundManager : MonoBehaviour {
 	/// True once more than driverMute seconds have passed since the last driver line; with 3 and a
 	/// start at 10 s it turns true after 13 s.
 	/// </summary>
-	bool isDriverMuted(){
+	bool isDriverMuteOver(){
 		if(_timer+driverMute < Time.time){
 			Logger.Log (_timer.ToString()+"/"+Time.deltaTime.ToString());
 			return true;
